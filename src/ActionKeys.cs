@@ -1,0 +1,6 @@
+public enum ActionKeys
+{
+	Jump = 2, Drag = 3, Use = 4, Pause = 5,
+	MenuSubmit = 10, MenuBack = 11, MenuMenu = 12,
+	None = 13
+}

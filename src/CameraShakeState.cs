@@ -1,0 +1,4 @@
+public enum CameraShakeState
+{
+	FadingIn, FadingOut, Sustained, Inactive
+}

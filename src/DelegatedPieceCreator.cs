@@ -1,0 +1,81 @@
+using UnityEngine;
+
+public class DelegatedPieceCreator : PieceCreator {
+
+	public DelegatedPieceCreatorInterface creatorDelegate;
+	protected int piecesCreatedBefore;
+
+	public override Piece CreatePiece (Piece.PieceType type, Piece.PieceItem item, GameObject prefabToClone = null) {
+		if (creatorDelegate == null) {
+			Debug.LogError ("No piece creator delegate");
+			return null;
+		}
+
+		if (prefabToClone == null) {
+			prefabToClone = piecePrefab;
+		}
+		if (prefabToClone == null)
+			return null;
+
+		// does not have the required information
+		if (itemsAvailable == null || itemsAvailable.Count == 0 || typesAvailable == null || typesAvailable.Count == 0)
+			return null;
+
+		var tilePos = creatorDelegate.NextPieceToCreate (this, piecesCreatedBefore, out type, out item);
+
+		// get tile to instantiate
+		PieceTile tile = panel.GetTileAt ((int) tilePos.x, (int) tilePos.y);
+		if (tile == null) {
+			return null;
+		}
+
+		// check that tile is free
+		MoveController move = panel.ControllerAt(tile);
+		if (move != null && !(move is PlayerMoveController)) {
+			tile = panel.GetRandomFreeTile (false);
+		}
+		if (tile == null) {
+			return null;
+		}
+
+		// create it
+		var piece = GameObjectUtils.Instantiate (prefabToClone, true);
+
+		var pos = tile.transform.position;
+		pos.y += initialHeight;
+		piece.transform.position = pos;
+		
+		// after that, rotate
+		var defType = type;
+		piece.transform.rotation = panel.transform.rotation;
+		// for all items but bombs and gems, create a random rotation around its normal
+		if (defType != Piece.PieceType.Bomb && defType != Piece.PieceType.Gem) {
+			piece.transform.Rotate (panel.transform.up, 90 * Random.Range (0, 4));
+		}
+
+		// set item type
+		var p = piece.GetComponent<Piece> ();
+		if (p != null) {
+			// check if need to activate dropper
+			var dropper = p.gameObject.GetComponentInChildren<ObjectDropper> ();
+			if (dropper != null) {
+				dropper.enabled = true;
+				dropper.targetTile = tile;
+			}
+			
+			// and also set item type accordingly
+			p.type = defType;
+			p.item = item;
+		}
+		
+		// set the controller's panel
+		MoveController moveController = p.GetComponent<MoveController> ();
+		if (moveController != null) {
+			moveController.panel = panel;
+		}
+
+		++piecesCreatedBefore;
+
+		return p;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface DelegatedPieceCreatorInterface
+{
+	Vector2 NextPieceToCreate(DelegatedPieceCreator delegatedCreator, int piecesCreatedBefore, out Piece.PieceType type, out Piece.PieceItem item);
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ExitOnClick : MonoBehaviour {
+
+	public void OnClick () {
+		ExitGame();
+	}
+	
+	public void ExitGame() {
+		Application.Quit();
+	}
+}

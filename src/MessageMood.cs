@@ -1,0 +1,4 @@
+public enum MessageMood
+{
+	Normal, Happy, Sad
+}

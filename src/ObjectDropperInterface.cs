@@ -1,0 +1,4 @@
+public interface ObjectDropperInterface
+{
+	void OnObjectDropped(ObjectDropper dropper);
+}

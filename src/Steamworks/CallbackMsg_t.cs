@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+using System;
+
+namespace Steamworks
+{
+	[StructLayout(LayoutKind.Sequential, Pack = 8)]
+	public struct CallbackMsg_t
+	{
+		public int m_hSteamUser;
+		public int m_iCallback;
+		public IntPtr m_pubParam;
+		public int m_cubParam;
+	}
+}

@@ -1,0 +1,112 @@
+using UnityEngine;
+using System.Collections;
+
+[ExecuteInEditMode]
+public class ThunderEffect : MonoBehaviour 
+{
+	public Light thunderLight;
+	protected float initialIntensity;
+
+	public AnimationCurve lightningCurve;
+	public Shake cameraShake;
+
+	public AudioClip thunderClip;
+
+	[Range(0,1)]
+	public float intensity = 1;
+	public float intensityFactor = 2;
+	public float duration = 0.5f;
+	public float minimumIntensityForShake = 0.5f;
+
+	[Range(0,1)]
+	public float rainToThunderFactor = 0.2f;
+	public float timeBetweenThunders = 15;
+	public float timeThreshold = 5;
+
+	void Start()
+	{
+		if( thunderLight != null )
+			initialIntensity = thunderLight.intensity;
+
+		if( WeatherManager.instance != null )
+		{
+			WeatherManager.instance.weatherListeners += OnWeatherChanged;
+			intensity = rainToThunderFactor * WeatherManager.instance.rainValue;
+			StartCoroutine( Torment() );
+		}
+	}
+
+	void OnDestroy()
+	{
+		RestoreLights();
+
+		if( WeatherManager.instance != null )
+			WeatherManager.instance.weatherListeners -= OnWeatherChanged;
+	}
+
+	public void RestoreLights()
+	{
+		if( thunderLight != null )
+			thunderLight.intensity = initialIntensity;
+	}
+
+	protected void OnWeatherChanged( WeatherManager manager )
+	{
+		intensity = manager.rainValue * rainToThunderFactor;
+		StopCoroutine( Torment() );
+		StartCoroutine( Torment() );
+	}
+
+	protected IEnumerator Torment()
+	{
+		float time = 0;
+		float targetTime = timeBetweenThunders + Random.Range( -timeThreshold, timeThreshold );
+
+		while( intensity > 0 )
+		{
+			time += Time.deltaTime;
+
+			if( time >= targetTime )
+			{
+				CastThunder();
+				time = 0;
+				targetTime = timeBetweenThunders + Random.Range( -timeThreshold, timeThreshold );
+			}
+
+			yield return null;
+		}
+	}
+
+	public void CastThunder()
+	{
+		StopCoroutine( InternalCastThunder() );
+		StartCoroutine( InternalCastThunder() );
+	}
+
+	protected IEnumerator InternalCastThunder()
+	{
+		if( GetComponent<AudioSource>() != null && thunderClip != null )
+			GetComponent<AudioSource>().PlayOneShot( thunderClip , intensity );
+
+		if( thunderLight != null )
+			thunderLight.gameObject.SetActive( true );
+
+		if( cameraShake != null )
+			cameraShake.StartShake( cameraShake.intensity* intensity );
+
+		float currentTime = 0;
+
+		while( currentTime < duration )
+		{
+			yield return null;
+
+			if( thunderLight == null )
+				continue;
+
+			currentTime += Time.deltaTime;
+			thunderLight.intensity = initialIntensity + ( lightningCurve.Evaluate( currentTime / duration) * intensity );
+		}
+
+		RestoreLights();
+	}
+}

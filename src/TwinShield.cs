@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TwinShield : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,4 @@
+public enum TypeDelay
+{
+	Frames, EndOfFrame, Seconds, FixedUpdate
+}
