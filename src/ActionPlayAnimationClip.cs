@@ -13,7 +13,7 @@ public class ActionPlayAnimationClip : IAction {
 	void Start(){
 		// When clipType is set, both the Animation and the clip come from the first
 		// AnimationClipHolder under the root, overriding inspector values.
-		if( clipType != AnimationClipType.none){
+		if( clipType != AnimationClipType.None){
 			AnimationClipHolder holder = transform.root.GetComponentInChildren<AnimationClipHolder>();
 			if(holder != null){
 				animation = holder.animation;

@@ -104,18 +104,3 @@ public class ActionTriggererOnInput : ActionTriggerer {
         }
     }
 }
-
-[System.Serializable]
-public enum ActionKeys {
-    None,
-    MenuSubmit,
-    MenuBack,
-    MenuCancel,
-    MenuVertical,
-    MenuHorizontal,
-    Pause,
-    Cancel,
-    AnySubmit,
-    MenuPaginateUp,
-    MenuPaginateDown,
-}

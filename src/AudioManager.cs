@@ -14,7 +14,6 @@ public class AudioManager : MonoBehaviour {
             if(mInstance == null){
                 GameObject gObj = new GameObject("AudioManager");
                 mInstance = gObj.AddComponent<AudioManager>();
-                mInstance.Initialize();
             }
 
             return mInstance;
@@ -28,6 +27,7 @@ public class AudioManager : MonoBehaviour {
         }
         
         mInstance = this;
+        Initialize();
     }
 
     protected EntityPool audioSourcesPool;

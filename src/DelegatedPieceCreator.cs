@@ -49,7 +49,7 @@ public class DelegatedPieceCreator : PieceCreator {
 		var defType = type;
 		piece.transform.rotation = panel.transform.rotation;
 		// for all items but bombs and gems, create a random rotation around its normal
-		if (defType != Piece.PieceType.Bomb && defType != Piece.PieceType.Gem) {
+		if (defType != Piece.PieceType.Water && defType != Piece.PieceType.Gem) {
 			piece.transform.Rotate (panel.transform.up, 90 * Random.Range (0, 4));
 		}
 

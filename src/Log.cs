@@ -38,5 +38,9 @@ public static class Log
     /// </summary>
     public static void Error(string message)
     {
+        if ((int)DebugLevel >= (int)LogLevel.LogError)
+        {
+            UnityEngine.Debug.LogError(message);
+        }
     }
 }

@@ -347,7 +347,7 @@ public class Moleman : MonoBehaviour
 
     protected void LeaveDebris()
     {
-        PieceTile pieceTile = moveController.tile;
+        PieceTile pieceTile = this.moveController.tile;
 
         if (pieceTile == null)
         {

@@ -125,7 +125,7 @@ public class MoveController : MonoBehaviour {
 		StopCoroutine(moveCoroutine);
 	}
 
-	public virtual bool Displace(Vector3 delta, MoveController pusher_) {
+	public virtual bool Displace(Vector3 delta, MoveController pusher_ = null) {
 		int x = 0;
 		int y = 0;
 		if (Mathf.Abs (delta.x) > Mathf.Abs (delta.z)) {

@@ -66,7 +66,7 @@ public class NextTileMarker : MonoBehaviour {
 		}
 	}
 
-	public void ChangeTile(PieceTile nextTile, bool onTop) {
+	public void ChangeTile(PieceTile nextTile, bool onTop = false) {
 		if (!markersEnabled)
 		{
 			return;
@@ -79,7 +79,7 @@ public class NextTileMarker : MonoBehaviour {
 		PositionTile (nextTile, onTop);
 	}
 
-	public void ErrorTile(PieceTile nextTile, bool onTop) {
+	public void ErrorTile(PieceTile nextTile, bool onTop = false) {
 		if (!markersEnabled)
 		{
 			return;

@@ -100,8 +100,8 @@ public class PieceCreator : MonoBehaviour
 
 	public void StartDroppingPieces( LevelInfo levelInfo = null ) {
 		if ( LevelManager.instance != null ) {
-			LevelManager.instance.sceneEndListeners -= OnLevelEnded;
-			LevelManager.instance.sceneEndListeners += OnLevelEnded;
+			LevelManager.instance.sceneEndListeners -= OnSceneEnded;
+			LevelManager.instance.sceneEndListeners += OnSceneEnded;
 		}
 
 		StopAllCoroutines();

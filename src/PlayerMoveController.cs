@@ -425,7 +425,7 @@ public class PlayerMoveController : MoveController
 		else if (userInput != null) //Still holding the button
 		{
 			Directions directionToDisplace = DirectionUtilities.VectorToDirectionStrict(userInput.directionalInput);
-			if (directionToDisplace != Directions.NONE)
+			if (directionToDisplace != Directions.None)
 			{
 				int x = 0;
 				int y = 0;

@@ -124,6 +124,42 @@ public class ScoreManager : MonoBehaviour
 		nextScoreIndex = NextHighscoreIndex(0);
 	}
 
+	void Start()
+	{
+		if (LevelManager.instance != null)
+		{
+			LevelManager.instance.gameResultListeners += OnGameEnded;
+		}
+		foreach (PanelValidator validator in PanelValidator.GetPanelValidators())
+		{
+			validator.comboListeners += OnComboDone;
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (LevelManager.instance != null)
+		{
+			LevelManager.instance.gameResultListeners -= OnGameEnded;
+		}
+		foreach (PanelValidator validator in PanelValidator.GetPanelValidators())
+		{
+			validator.comboListeners -= OnComboDone;
+		}
+	}
+
+	// Each combo scores pointsPerNormalCombo per ComboInfo.score step (1 for a minimal combo).
+	protected void OnComboDone(PanelValidator validator, List<Piece> pieces, ComboInfo comboInfo)
+	{
+		float increment = pointsPerNormalCombo * comboInfo.score;
+		currentScore += increment;
+		nextScoreIndex = NextHighscoreIndex(currentScore);
+		if (scoreListeners != null)
+		{
+			scoreListeners(currentScore, increment);
+		}
+	}
+
 	public int NextHighscoreIndex(float score)
 	{
 		for (int i = highscores.Count - 1; i >= 0; --i)
@@ -267,7 +303,7 @@ public class ScoreManager : MonoBehaviour
 
 	protected void OnGameEnded(bool victory)
 	{
-		StoreCurrentScore();
+		StoreHighscore(currentScore);
 
 		SaveData(null);
 	}

@@ -130,7 +130,7 @@ public class UISceneLoader : MonoBehaviour
         }
     }
 
-    public void LoadScene(bool showTip_)
+    public void LoadScene(bool showTip_ = false)
     {
         if (loading)
         {
