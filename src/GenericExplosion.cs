@@ -60,7 +60,7 @@ public class GenericExplosion : MonoBehaviour {
         GameObject newExplosion = GameObject.Instantiate(this.gameObject) as GameObject;
 
         GenericExplosion genericExplosion = newExplosion.GetComponent<GenericExplosion>();
-        rootExplosion = true;
+        genericExplosion.rootExplosion = true;
 
         // The loop runs on the clone, so the clone carries the series and is the object the timer
         // later destroys.

@@ -22,6 +22,7 @@ public class ThunderEffect : MonoBehaviour
 	public float rainToThunderFactor = 0.2f;
 	public float timeBetweenThunders = 15;
 	public float timeThreshold = 5;
+	protected IEnumerator torment;
 
 	void Start()
 	{
@@ -32,7 +33,7 @@ public class ThunderEffect : MonoBehaviour
 		{
 			WeatherManager.instance.weatherListeners += OnWeatherChanged;
 			intensity = rainToThunderFactor * WeatherManager.instance.rainValue;
-			StartCoroutine( Torment() );
+			StartCoroutine( torment = Torment() );
 		}
 	}
 
@@ -53,8 +54,8 @@ public class ThunderEffect : MonoBehaviour
 	protected void OnWeatherChanged( WeatherManager manager )
 	{
 		intensity = manager.rainValue * rainToThunderFactor;
-		StopCoroutine( Torment() );
-		StartCoroutine( Torment() );
+		StopCoroutine( torment );
+		StartCoroutine( torment = Torment() );
 	}
 
 	protected IEnumerator Torment()

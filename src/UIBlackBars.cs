@@ -18,7 +18,7 @@ public class UIBlackBars : MonoBehaviour {
 	void Start()
 	{
 		currentBlackBars= this;
-		if(tweenBottomBar.to==tweenTopBar.value)
+		if(tweenBottomBar.to==tweenBottomBar.value)
 		{
 			if(tweenBottomBar.enabled)
 			{
