@@ -23,6 +23,27 @@ public class LevelInfo : UnityEngine.MonoBehaviour
 		}
 
 		id = int.Parse(node.Attributes["id"].Value);
+		if (!readAllInfo)
+		{
+			return;
+		}
+
+		internalName = node.Attributes["internalName"].Value;
+		changeWeatherProbability = XmlConvert.ToSingle(node.Attributes["changeWeatherProbability"].Value);
+		rainAmount = XmlConvert.ToSingle(node.Attributes["rainAmount"].Value);
+		timeDifference = XmlConvert.ToSingle(node.Attributes["timeDifference"].Value);
+		pieceTypesUnlocked = ReadList<Piece.PieceType>(node, "pieceTypesUnlocked");
+		pieceItemsUnlocked = ReadList<Piece.PieceItem>(node, "pieceItemsUnlocked");
+	}
+
+	static List<T> ReadList<T>(XmlNode node, string name) where T : struct
+	{
+		List<T> list = new List<T>();
+		foreach (string value in node.Attributes[name].Value.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries))
+		{
+			list.Add((T)System.Enum.Parse(typeof(T), value));
+		}
+		return list;
 	}
 
 	public void SaveToXml(XmlElement root)
@@ -31,5 +52,13 @@ public class LevelInfo : UnityEngine.MonoBehaviour
 		{
 			return;
 		}
+
+		XmlElement node = XMLHelper.GetOrCreateElementWithAttribute(root, root.OwnerDocument, "Level", "id", id.ToString());
+		node.SetAttribute("internalName", internalName);
+		node.SetAttribute("changeWeatherProbability", XmlConvert.ToString(changeWeatherProbability));
+		node.SetAttribute("rainAmount", XmlConvert.ToString(rainAmount));
+		node.SetAttribute("timeDifference", XmlConvert.ToString(timeDifference));
+		node.SetAttribute("pieceTypesUnlocked", string.Join(",", pieceTypesUnlocked));
+		node.SetAttribute("pieceItemsUnlocked", string.Join(",", pieceItemsUnlocked));
 	}
 }

@@ -68,20 +68,34 @@ public class ResourceManager : MonoBehaviour
 	{
 		gold = gold; // cheap way to update ui
         energy = energy;
-
-        enabled = false;
 	}
 	
+	void Start()
+	{
+		enabled = false;
+		if (LevelManager.instance != null)
+		{
+			LevelManager.instance.startListeners += OnLevelStart;
+			LevelManager.instance.sceneEndListeners += OnLevelEnd;
+			enabled = LevelManager.instance.hasStarted && !LevelManager.instance.isEnded;
+		}
+	}
+
 	void OnDestroy()
 	{
+		if (LevelManager.instance != null)
+		{
+			LevelManager.instance.startListeners -= OnLevelStart;
+			LevelManager.instance.sceneEndListeners -= OnLevelEnd;
+		}
     }
 
-	void OnLevelStart()
+	void OnLevelStart(LevelInfo level)
 	{
 		enabled = true;
 	}
 
-	void OnLevelEnd(int secondsSpent, int stars, bool isVictory)
+	void OnLevelEnd(LevelInfo level)
 	{
 		enabled = false;
 	}
