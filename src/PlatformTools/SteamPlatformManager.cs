@@ -212,9 +212,9 @@ namespace PlatformTools
 		{
 			if (SteamApiManager.Initialized)
 			{
-				return false;
+				return true;
 			}
-			return true;
+			return false;
 		}
 		
 		public string GetUserName()
