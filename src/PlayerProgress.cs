@@ -40,7 +40,7 @@ public class PlayerProgress : MonoBehaviour
             path = path + "/" + PlatformTools.Platform.GetUserId();
         }
 
-        if (!Directory.Exists(path))
+        if (!File.Exists(path + "/" + playerPrefsFileName))
         {
             platformUsesPlayerPrefs = true;
         }

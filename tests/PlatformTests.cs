@@ -325,10 +325,12 @@ public class PlatformTests
 		return entry;
 	}
 
-	[Fact]
-	public void VersionUpdateMirrorsProgressToTheSteamUserFileAndBack()
+	[Theory]
+	[InlineData(ExternalPlatforms.Steam)]
+	[InlineData(ExternalPlatforms.PlayerprefsDummy)]
+	public void VersionUpdateMirrorsProgressToTheUserFileAndBack(ExternalPlatforms platform)
 	{
-		StartPlatform(ExternalPlatforms.Steam);
+		StartPlatform(platform);
 		int noUpdate = 0;
 		EngineHost.RegisterScene("Boot", () =>
 		{
@@ -348,7 +350,8 @@ public class PlatformTests
 
 		Application.LoadLevel("Boot");
 		EngineHost.RunFrames(3);
-		string file = Path.Combine(Application.persistentDataPath, Platform.GetUserId(), PlayerProgress.playerPrefsFileName);
+		string folder = platform == ExternalPlatforms.Steam ? Path.Combine(Application.persistentDataPath, Platform.GetUserId()) : Application.persistentDataPath;
+		string file = Path.Combine(folder, PlayerProgress.playerPrefsFileName);
 		Assert.Equal(new[] { "SURVIVAL_SCORES;|300|120", "MaxUnlockedLevel;4" }, File.ReadAllLines(file));
 
 		PlayerPrefs.DeleteAll();
