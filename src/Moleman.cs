@@ -387,6 +387,7 @@ public class Moleman : MonoBehaviour
         }
 
         damageable.OnHitReceived(1);
+        wasDamaged = true;
         state = State.Damaged;
     }
 

@@ -15,6 +15,8 @@ public class MolemanDrill : PowerUp_Hammer
     // ---------------
     public override void Use()
     {
+        inUse = true;
+        disappearSeconds = 0f;
         rangeDetector = GetComponentInChildren<AreaRangeDetector>();
         if (rangeDetector != null)
         {
