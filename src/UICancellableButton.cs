@@ -47,6 +47,7 @@ public class UICancellableButton : UIOneClickButton
 		{
 			objectToShowForCancelling.SetActive(false);
 		}
+		isInNormalMode = true;
 	}
 	
 	public void ShowNormalState(bool normalStateEnabled = true)

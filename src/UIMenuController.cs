@@ -100,7 +100,7 @@ public class UIMenuController : MonoBehaviour {
         if (useDefaultUser) {
             userInput = UserInputManager.instance.DefaultUIUserInput();
         } else {
-            userInput = UserInputManager.instance.UserInputForID(playerID);
+            userInput = UserInputManager.instance.UserInputForID(playerID + 1);
         }
 
         UpdateButtons();

@@ -116,6 +116,8 @@ public class UIOneClickButton : MonoBehaviour
 
 		if(cancelObject != null)
 			cancelObject.SetActive(true);
+
+		buttonSelected = true;
 	}
 	
 	public virtual void DeactivateButton()

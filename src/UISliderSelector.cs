@@ -52,7 +52,7 @@ public class UISliderSelector : MonoBehaviour {
         if (horizontal) {
             change = direction.x;
         } else {
-            change = direction.y;
+            change = direction.z;
         }
 
         previousDirection = change;

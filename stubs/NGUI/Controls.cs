@@ -84,6 +84,12 @@ public class UIToggle : MonoBehaviour
 			}
 		}
 	}
+
+	// NGUI's UI camera sends OnClick to the clicked toggle, which flips it.
+	void OnClick()
+	{
+		value = !value;
+	}
 }
 
 public class UIProgressBar : MonoBehaviour
