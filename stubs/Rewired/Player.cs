@@ -128,11 +128,12 @@ namespace Rewired
 					}
 				}
 
+				// The keyboard is shared out: each player's keyboard maps are in its own layout (player id + 1), joystick maps in the default one.
 				internal void AddDefaults(Controller c)
 				{
 					foreach (int category in ReInput.Categories())
 					{
-						list.Add(new ControllerMap { categoryId = category, controllerId = c.id, controllerType = c.type });
+						list.Add(new ControllerMap { categoryId = category, controllerId = c.id, controllerType = c.type, layoutId = c.type == ControllerType.Keyboard ? owner.player.id + 1 : 0 });
 					}
 				}
 			}
