@@ -144,12 +144,14 @@ public class SettingsController : MonoBehaviour {
 			languageSelector.selectedListeners+= OnLanguageChanged;
 			
 			languageSelector.numberOfOptions= Localization.knownLanguages.Length;
+			languageSelector.currentIndex= (int)language;
 		}
 		
 		if(resolutionSelector!=null)
 		{
 			resolutionSelector.selectedListeners+= OnResolutionChanged;
 			resolutionSelector.numberOfOptions= resolutions.Length;
+			resolutionSelector.currentIndex= resolutionIndex;
 		}
 		
 		numberOfQualityLevels= QualitySettings.names.Length;
@@ -157,6 +159,7 @@ public class SettingsController : MonoBehaviour {
 		{
 			qualitySelector.selectedListeners+= OnQualityChanged;
 			qualitySelector.numberOfOptions= numberOfQualityLevels;
+			qualitySelector.currentIndex= QualitySettings.GetQualityLevel();
 		}
 		
 		if(qualityLabelLocalizator!=null)
@@ -277,7 +280,7 @@ public class SettingsController : MonoBehaviour {
 			return;
 		}
 		
-		audioMixer.SetFloat( musicParameterName, Mathf.Lerp(minSound,maxSound,value) );
+		audioMixer.SetFloat( musicParameterName, Mathf.Lerp(minMusic,maxMusic,value) );
 	}
 	
 	public void SaveSettings()
