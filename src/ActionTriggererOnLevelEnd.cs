@@ -24,6 +24,8 @@ public class ActionTriggererOnLevelEnd : ActionTriggerer
 		// Without a LevelManager nothing is subscribed, so the action never fires from here.
 		if(LevelManager.instance != null)
 		{
+			LevelManager.instance.levelEndListeners -= OnLevelDone;
+			LevelManager.instance.gameResultListeners -= OnGameEnded;
 			if(useLevel)
 				LevelManager.instance.levelEndListeners += OnLevelDone;
 			else
@@ -44,7 +46,10 @@ public class ActionTriggererOnLevelEnd : ActionTriggerer
     {
         base.FinalizeAction();
 		if(LevelManager.instance != null)
+		{
 			LevelManager.instance.levelEndListeners -= OnLevelDone;
+			LevelManager.instance.gameResultListeners -= OnGameEnded;
+		}
     }
     
     public void OnLevelDone(LevelInfo level)

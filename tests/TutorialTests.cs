@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests
+{
+	public TutorialTests()
+	{
+		EngineHost.Reset();
+	}
+
+	static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject g = new GameObject(name);
+		g.transform.parent = parent.transform;
+		return g.AddComponent<T>();
+	}
+
+	internal static (PiecesPanel panel, LevelManager level) Board(GameObject root)
+	{
+		EngineHost.SetLayer(8, "Tiles");
+		GameObject piece = EngineHost.CreatePrefab("Piece");
+		piece.AddComponent<MoveController>();
+		piece.AddComponent<Piece>();
+		piece.AddComponent<ObjectDropper>();
+		PiecesPanel panel = Add<PiecesPanel>(root, "Board");
+		panel.rows = panel.columns = 3;
+		panel.tileLayer = 1 << 8;
+		panel.tileAutoMapper = panel.gameObject.AddComponent<TileAutoMapper>();
+		panel.borderAutoMapper = panel.gameObject.AddComponent<BorderTileAutoMapper>();
+		Add<PanelValidator>(root, "Validator").piecesPanel = panel;
+		PieceCreator creator = Add<PieceCreator>(root, "Creator");
+		creator.panel = panel;
+		creator.piecePrefab = piece;
+		creator.startingPieces = 0;
+		creator.timeBetweenBlocks = 1000f;
+		LevelManager level = Add<LevelManager>(root, "Level");
+		level.pieceTypesAvailable.Add(Piece.PieceType.Brick);
+		level.pieceItemsAvailable.Add(Piece.PieceItem.Cube);
+		return (panel, level);
+	}
+
+	[Fact]
+	public void TutorialRunsItsStepsThenItsEnd()
+	{
+		GameObject root = new GameObject("Scene");
+		root.SetActive(false);
+		var (panel, level) = Board(root);
+		HelpWidgetUI help = Add<HelpWidgetUI>(root, "Help");
+		help.messageLabel = Add<UILabel>(help.gameObject, "Label");
+		help.messageParent = help.messageLabel.gameObject;
+		Tutorial tutorial = Add<Tutorial>(root, "Tutorial");
+		ConditionTriggerable[] done = new ConditionTriggerable[2];
+		tutorial.steps = new TutorialStep[2];
+		for (int i = 0; i < 2; i++)
+		{
+			TutorialStep step = tutorial.steps[i] = Add<TutorialStep>(tutorial.gameObject, "Step" + i);
+			step.introMessage = "STEP" + i;
+			step.pieceDropInfos = new[] { new TutorialStep.PieceDropInfo { x = 1 + i, y = 2, pieceType = Piece.PieceType.Stone, pieceItem = Piece.PieceItem.Saw } };
+			step.finishActionTriggerer = step.gameObject.AddComponent<ActionTriggererOnCondition>();
+			step.finishActionTriggerer.condition = done[i] = step.gameObject.AddComponent<ConditionTriggerable>();
+		}
+		tutorial.triggererOnEnd = Add<ActionTriggerer>(root, "End");
+		GameObject ending = Add<Transform>(root, "Ending").gameObject;
+		ending.SetActive(false);
+		ActionActivateGameObject activate = tutorial.triggererOnEnd.gameObject.AddComponent<ActionActivateGameObject>();
+		activate.objectToActivate = ending;
+		tutorial.triggererOnEnd.actions = new IAction[] { activate };
+		root.SetActive(true);
+		EngineHost.RunFrames(2);
+		Assert.Equal("", help.messageLabel.text);
+		level.StartLevel();
+		Assert.Equal("STEP0", help.messageLabel.text);
+		EngineHost.RunSeconds(3f);
+		Piece p = panel.PieceAt(1, 2);
+		Assert.NotNull(p);
+		Assert.Equal(Piece.PieceType.Stone, p.type);
+		done[0].Trigger();
+		EngineHost.RunFrames(1);
+		Assert.Equal("STEP1", help.messageLabel.text);
+		Assert.False(ending.activeSelf);
+		done[1].Trigger();
+		EngineHost.RunFrames(1);
+		Assert.True(ending.activeSelf);
+	}
+}
