@@ -64,6 +64,10 @@ public class ActionTriggererOnLongPress : ActionTriggerer {
 
         if(downTime > secondsToWait){
             Act ();
+            if(disableOnAct){
+                enabled = false;
+                Unsubscribe();
+            }
         }
     }
 

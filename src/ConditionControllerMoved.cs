@@ -32,6 +32,7 @@ public class ConditionControllerMoved : ICondition
 	{
 		if(useAllMoveControllers)
 		{
+			controllersToMoves.Clear();
 			MoveController[] moveControllers = FindObjectsOfType<MoveController>();
 			for(int i=0; i < moveControllers.Length; i++)
 			{

@@ -197,4 +197,239 @@ public class ScriptingTests
 		info.requisites.CheckRequirementsMet();
 		Assert.Equal(new[] { 1, 1, 0 }, runs);
 	}
+
+	[Fact]
+	public void ConditionsCombineAndDecide()
+	{
+		GameObject go = new GameObject("Conditions");
+		ConditionTriggerable once = go.AddComponent<ConditionTriggerable>(), kept = go.AddComponent<ConditionTriggerable>();
+		kept.persist = true;
+		ConditionNOT not = go.AddComponent<ConditionNOT>();
+		not.condition = once;
+		ConditionBinaryAND and = go.AddComponent<ConditionBinaryAND>();
+		and.firstCondition = kept;
+		and.secondCondition = not;
+		ConditionBinaryOR or = go.AddComponent<ConditionBinaryOR>();
+		or.firstCondition = once;
+		or.secondCondition = kept;
+		int[] runs = new int[2];
+		ActionBinaryDecision decision = go.AddComponent<ActionBinaryDecision>();
+		decision.condition = and;
+		decision.trueAction = Count<ActionTriggerer>("Yes", runs, 0);
+		decision.falseAction = Count<ActionTriggerer>("No", runs, 1);
+		decision.Act();
+		Assert.False(or.Test());
+		kept.Trigger();
+		decision.Act();
+		Assert.True(kept.Test());
+		once.Trigger();
+		decision.Act();
+		Assert.False(once.Test());
+		Assert.Equal(new[] { 1, 2 }, runs);
+		once.Trigger();
+		or.InitializeCondition();
+		Assert.False(or.Test());
+	}
+
+	[Fact]
+	public void TimedConditionsPassOnceTheirTimeIsUp()
+	{
+		EngineHost.SeedRandom(3);
+		GameObject go = new GameObject("Conditions");
+		ConditionRandom random = go.AddComponent<ConditionRandom>();
+		int passed = 0;
+		for (int i = 0; i < 200; i++) if (random.Test()) passed++;
+		Assert.InRange(passed, 70, 130);
+		ConditionWaitForSeconds restartOnInit = go.AddComponent<ConditionWaitForSeconds>(), restartOnPass = go.AddComponent<ConditionWaitForSeconds>();
+		restartOnInit.secondsToWait = restartOnPass.secondsToWait = 0.5f;
+		restartOnPass.shouldRestartOnInitialize = false;
+		Animation animation = go.AddComponent<Animation>();
+		animation.clip = new AnimationClip { name = "Wave", length = 0.5f };
+		ConditionAnimationIsNotPlaying notPlaying = go.AddComponent<ConditionAnimationIsNotPlaying>();
+		EngineHost.RunFrames(1);
+		animation.Play();
+		Assert.False(restartOnInit.Test() || restartOnPass.Test() || notPlaying.Test());
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(restartOnInit.Test() && restartOnPass.Test() && notPlaying.Test());
+		Assert.True(restartOnInit.Test());
+		Assert.False(restartOnPass.Test());
+		restartOnInit.InitializeCondition();
+		Assert.False(restartOnInit.Test());
+	}
+
+	[Fact]
+	public void BoardConditionsCountCombosAndMovesAndPiecesGetDestroyed()
+	{
+		int[] runs = new int[1];
+		GameObject root = new GameObject("Scene");
+		root.SetActive(false);
+		var (panel, level) = TutorialTests.Board(root);
+		ConditionComboPerformed performed = root.AddComponent<ConditionComboPerformed>();
+		performed.panel = panel;
+		ConditionComboType comboType = root.AddComponent<ConditionComboType>();
+		comboType.panel = panel;
+		comboType.comboType = Piece.ComboResult.Type;
+		comboType.pieceType = Piece.PieceType.Brick;
+		ConditionControllerMoved moved = root.AddComponent<ConditionControllerMoved>();
+		moved.useAllMoveControllers = true;
+		moved.numberOfMoves = 2;
+		ActionTriggererOnCondition onMoved = Count<ActionTriggererOnCondition>("OnMoved", runs, 0, root);
+		onMoved.condition = moved;
+		root.SetActive(true);
+		EngineHost.RunFrames(1);
+		level.StartLevel();
+		PieceCreator creator = Object.FindObjectOfType<PieceCreator>();
+		Piece stone = creator.CreatePieceAt(1, 3, Piece.PieceType.Stone, Piece.PieceItem.Cube);
+		creator.CreatePieceAt(1, 1, Piece.PieceType.Brick, Piece.PieceItem.Saw);
+		creator.CreatePieceAt(2, 1, Piece.PieceType.Brick, Piece.PieceItem.Cube);
+		performed.InitializeCondition();
+		comboType.InitializeCondition();
+		onMoved.InitializeAction();
+		EngineHost.RunSeconds(2.5f);
+		Assert.Equal(0, runs[0]);
+		stone.GetComponent<MoveController>().Displace(Vector3.right);
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(runs[0] > 0);
+		onMoved.FinalizeAction();
+		onMoved.InitializeAction();
+		runs[0] = 0;
+		EngineHost.RunFrames(2);
+		Assert.Equal(0, runs[0]);
+		Assert.False(performed.Test() || comboType.Test());
+		creator.CreatePieceAt(3, 1, Piece.PieceType.Brick, Piece.PieceItem.Ladder);
+		EngineHost.RunSeconds(2.5f);
+		Assert.True(performed.Test() && comboType.Test());
+		Assert.Null(panel.PieceAt(1, 1));
+		ActionDestroyPieces destroy = root.AddComponent<ActionDestroyPieces>();
+		destroy.panel = panel;
+		destroy.Act();
+		EngineHost.RunFrames(1);
+		Assert.Empty(Object.FindObjectsOfType<Piece>());
+	}
+
+	[Fact]
+	public void PlayerConditionsSeeDragsAndHammerHits()
+	{
+		GameObject root = new GameObject("Scene");
+		root.SetActive(false);
+		var (panel, level) = TutorialTests.Board(root);
+		HelpWidgetUI help = TutorialTests.Help(root);
+		PowerUp_Hammer hammer = Make<PowerUp_Hammer>("Hammer", root);
+		ConditionBlockSmashed smashed = root.AddComponent<ConditionBlockSmashed>();
+		smashed.hammerItemPrefab = EngineHost.CreatePrefab("HammerItem");
+		smashed.hammerItemPrefab.AddComponent<PowerUp_Hammer>();
+		smashed.newHammerPosition = new Vector3(1, 0, 1);
+		smashed.failureText = "TRY AGAIN";
+		ConditionPlayerInteraction interaction = root.AddComponent<ConditionPlayerInteraction>();
+		root.SetActive(true);
+		EngineHost.RunFrames(2);
+		PlayerActionManager player = PlayerActionManager.GetPlayers()[0];
+		smashed.InitializeCondition();
+		interaction.InitializeCondition();
+		player.powerUp = hammer;
+		player.dragEnabled = true;
+		Assert.False(interaction.Test());
+		player.playerMoveController.Displace(Vector3.left, null);
+		Assert.True(interaction.Test());
+		player.powerUp = null;
+		EngineHost.RunFrames(1);
+		Assert.True(hammer == null);
+		PowerUp_Hammer[] hammers = Object.FindObjectsOfType<PowerUp_Hammer>();
+		Assert.Equal(new Vector3(1, 0, 1), hammers[0].transform.position);
+		Assert.Equal("TRY AGAIN", help.messageLabel.text);
+		Assert.False(smashed.Test());
+		PowerUp_Hammer.hitListeners(hammers[0], panel.transform);
+		Assert.True(smashed.Test());
+	}
+
+	[Fact]
+	public void MenuActionsPauseShowHelpPushAndSelect()
+	{
+		UIStack stack = Make<UIStack>("Stack");
+		Make<PauseInGame>("Pause").pauseUIPrefab = EngineHost.CreatePrefab("PauseScreen");
+		HelpWidgetUI help = TutorialTests.Help(null);
+		GameSetupManager setup = Make<GameSetupManager>("Setup");
+		EngineHost.RegisterScene("Menu", () => { });
+		EngineHost.RegisterScene("Level", () => { });
+		GameObject go = new GameObject("Actions");
+		ActionPauseGame pause = go.AddComponent<ActionPauseGame>();
+		ActionShowHelpMessage show = go.AddComponent<ActionShowHelpMessage>(), hide = go.AddComponent<ActionShowHelpMessage>();
+		show.message = "PLAYER1";
+		show.shouldTranslate = true;
+		show.seconds = 0;
+		hide.hideInstead = true;
+		ActionPushUI push = go.AddComponent<ActionPushUI>();
+		push.uiPrefab = EngineHost.CreatePrefab("ModeScreen");
+		ActionSelectPlayers players = go.AddComponent<ActionSelectPlayers>();
+		players.numberOfPlayers = 2;
+		ActionSelectGameMode mode = go.AddComponent<ActionSelectGameMode>();
+		mode.gameMode = GameSetupManager.GameMode.Versus;
+		mode.levelName = "Level";
+		EngineHost.RunFrames(1);
+		pause.Act();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.StartsWith("PauseScreen", stack.currentUI.name);
+		pause.shouldResumeInstead = true;
+		pause.Act();
+		Assert.Equal(1f, Time.timeScale);
+		show.Act();
+		EngineHost.RunSeconds(1f);
+		Assert.Equal("Player 1", help.messageLabel.text);
+		Assert.True(help.messageParent.activeSelf);
+		hide.Act();
+		EngineHost.RunSeconds(0.6f);
+		Assert.False(help.messageParent.activeSelf);
+		push.Act();
+		Assert.StartsWith("ModeScreen", stack.currentUI.name);
+		players.Act();
+		mode.Act();
+		EngineHost.RunFrames(1);
+		Assert.Equal("Level", Application.loadedLevelName);
+		Assert.Equal(2, setup.numberOfPlayers);
+		Assert.Equal(GameSetupManager.GameMode.Versus, setup.gameMode);
+	}
+
+	[Fact]
+	public void LoadSceneActionLoadsOnceByNameOrTheNextScene()
+	{
+		EngineHost.RegisterScene("Menu", () => { });
+		EngineHost.RegisterScene("Level", () => { });
+		ActionLoadScene byName = Make<ActionLoadScene>("ByName"), next = Make<ActionLoadScene>("Next");
+		Object.DontDestroyOnLoad(byName.gameObject);
+		Object.DontDestroyOnLoad(next.gameObject);
+		byName.scene = "Level";
+		next.loadNextScene = true;
+		byName.Act();
+		EngineHost.RunFrames(1);
+		Assert.Equal("Level", Application.loadedLevelName);
+		next.Act();
+		EngineHost.RunFrames(1);
+		Assert.Equal("Menu", Application.loadedLevelName);
+		byName.Act();
+		EngineHost.RunFrames(1);
+		Assert.Equal("Menu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void LongPressActsOnceAfterItsTime()
+	{
+		int[] runs = new int[2];
+		GameObject root = new GameObject("Scene");
+		root.SetActive(false);
+		UserInput input = TutorialTests.Inputs(root);
+		input.actions = input.uiActions = new[] { ActionKeys.MenuSubmit };
+		ActionTriggererOnLongPress press = Count<ActionTriggererOnLongPress>("Hold", runs, 0, root), listening = Count<ActionTriggererOnLongPress>("Listen", runs, 1, root);
+		listening.useUI = false;
+		press.actionKey = listening.actionKey = ActionKeys.MenuSubmit;
+		press.secondsToWait = listening.secondsToWait = 0.5f;
+		press.sliderToUpdate = root.AddComponent<UISlider>();
+		root.SetActive(true);
+		EngineHost.RunFrames(1);
+		Rewired.InputHost.SetButton(0, (int)ActionKeys.MenuSubmit, true);
+		EngineHost.RunSeconds(0.4f);
+		Assert.Equal(new[] { 0, 0 }, runs);
+		Assert.InRange(press.sliderToUpdate.value, 0.7f, 0.9f);
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal(new[] { 1, 1 }, runs);
+	}
 }

@@ -17,6 +17,24 @@ public class TutorialTests
 		return g.AddComponent<T>();
 	}
 
+	internal static UserInput Inputs(GameObject root)
+	{
+		GameObject rewired = EngineHost.CreatePrefab("Rewired");
+		rewired.AddComponent<InputManager>();
+		Add<UserInputManager>(root, "Inputs").inputManagerPrefab = rewired.GetComponent<InputManager>();
+		UserInput input = Add<UserInput>(root, "Input1");
+		input.playerID = 1;
+		return input;
+	}
+
+	internal static HelpWidgetUI Help(GameObject root)
+	{
+		HelpWidgetUI help = root == null ? new GameObject("Help").AddComponent<HelpWidgetUI>() : Add<HelpWidgetUI>(root, "Help");
+		help.messageLabel = Add<UILabel>(help.gameObject, "Label");
+		help.messageParent = help.messageLabel.gameObject;
+		return help;
+	}
+
 	internal static (PiecesPanel panel, LevelManager level) Board(GameObject root)
 	{
 		EngineHost.SetLayer(8, "Tiles");
@@ -36,6 +54,13 @@ public class TutorialTests
 		creator.startingPieces = 0;
 		creator.timeBetweenBlocks = 1000f;
 		LevelManager level = Add<LevelManager>(root, "Level");
+		Inputs(root);
+		GameObject player = EngineHost.CreatePrefab("Player");
+		Add<Animator>(player, "Model");
+		player.AddComponent<PlayerMoveController>();
+		player.AddComponent<PlayerActionManager>().NextTileMarkerPrefab = EngineHost.CreatePrefab("Marker");
+		player.GetComponent<PlayerActionManager>().NextTileMarkerPrefab.AddComponent<NextTileMarker>();
+		Add<GameSetupManager>(root, "Setup").playerPrefab = player;
 		level.pieceTypesAvailable.Add(Piece.PieceType.Brick);
 		level.pieceItemsAvailable.Add(Piece.PieceItem.Cube);
 		return (panel, level);
@@ -47,9 +72,7 @@ public class TutorialTests
 		GameObject root = new GameObject("Scene");
 		root.SetActive(false);
 		var (panel, level) = Board(root);
-		HelpWidgetUI help = Add<HelpWidgetUI>(root, "Help");
-		help.messageLabel = Add<UILabel>(help.gameObject, "Label");
-		help.messageParent = help.messageLabel.gameObject;
+		HelpWidgetUI help = Help(root);
 		Tutorial tutorial = Add<Tutorial>(root, "Tutorial");
 		ConditionTriggerable[] done = new ConditionTriggerable[2];
 		tutorial.steps = new TutorialStep[2];
@@ -72,7 +95,12 @@ public class TutorialTests
 		Assert.Equal("", help.messageLabel.text);
 		level.StartLevel();
 		Assert.Equal("STEP0", help.messageLabel.text);
+		UserInput input = Object.FindObjectOfType<UserInput>();
+		EngineHost.RunFrames(1);
+		Assert.False(input.enabled);
+		Assert.Single(PlayerActionManager.GetPlayers());
 		EngineHost.RunSeconds(3f);
+		Assert.True(input.enabled);
 		Piece p = panel.PieceAt(1, 2);
 		Assert.NotNull(p);
 		Assert.Equal(Piece.PieceType.Stone, p.type);
