@@ -1,9 +1,8 @@
 /*
  * Shows a localized help message in one scene-wide panel that static calls can reach. Show plays
  * every tween under the panel forward and, for a positive time, schedules WaitToDeactivate.
- * WaitToDeactivate reverses the tweens, waits for the longest one, then hides the panel. A timed
- * show or a hide cancels pending coroutines first, so an older timer can't cut a newer message
- * short.
+ * WaitToDeactivate reverses the tweens, waits for the longest one, then hides the panel. A show
+ * or a hide cancels pending coroutines first, so an older timer can't cut a newer message short.
  */
 using UnityEngine;
 using System.Collections;
@@ -77,9 +76,9 @@ public class HelpWidgetUI : MonoBehaviour {
 			tween.PlayForward();
 		}
 		
+		StopAllCoroutines();
 		if(seconds > 0)
 		{
-			StopAllCoroutines();
 			StartCoroutine(WaitToDeactivate(seconds));
 		}
 	}

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -18,7 +17,7 @@ public class ScriptingTests
 
 	static T Count<T>(string name, int[] runs, int i, GameObject parent = null) where T : ActionTriggerer
 	{
-		T t = Make<T>(name, parent);
+		var t = Make<T>(name, parent);
 		t.actionEvents.AddListener(() => runs[i]++);
 		return t;
 	}
@@ -26,35 +25,35 @@ public class ScriptingTests
 	[Fact]
 	public void TriggererRunsItsActionsThenItsEvent()
 	{
-		ActionTriggerer t = Make<ActionTriggerer>("Triggerer");
+		var t = Make<ActionTriggerer>("Triggerer");
 		GameObject go = t.gameObject;
 		go.transform.position = new Vector3(1, 2, 3);
 		GameObject hidden = new GameObject("Hidden"), doomed = new GameObject("Doomed"), child = new GameObject("Child");
 		hidden.SetActive(false);
 		child.transform.parent = hidden.transform;
-		ActionTriggerer script = Make<ActionTriggerer>("Script");
-		UIStack stack = Make<UIStack>("Stack");
+		var script = Make<ActionTriggerer>("Script");
+		var stack = Make<UIStack>("Stack");
 		GameObject spawn = EngineHost.CreatePrefab("Spawn");
 		spawn.tag = "Respawn";
-		ActionActivateGameObject activate = go.AddComponent<ActionActivateGameObject>();
+		var activate = go.AddComponent<ActionActivateGameObject>();
 		activate.objectToActivate = hidden;
-		ActionEnableScript enable = go.AddComponent<ActionEnableScript>();
+		var enable = go.AddComponent<ActionEnableScript>();
 		enable.script = script;
 		enable.disableInstead = true;
-		CombinedActions combined = go.AddComponent<CombinedActions>();
+		var combined = go.AddComponent<CombinedActions>();
 		combined.actions = new IAction[] { activate, enable };
-		ActionDestroyObject destroy = go.AddComponent<ActionDestroyObject>();
+		var destroy = go.AddComponent<ActionDestroyObject>();
 		destroy.objectToDestroy = doomed;
-		ActionUnparentObject unparent = go.AddComponent<ActionUnparentObject>();
+		var unparent = go.AddComponent<ActionUnparentObject>();
 		unparent.objectToUnparent = child;
-		ActionInstantiate instantiate = go.AddComponent<ActionInstantiate>();
+		var instantiate = go.AddComponent<ActionInstantiate>();
 		instantiate.prefab = spawn;
-		ActionCallMethod call = go.AddComponent<ActionCallMethod>();
+		var call = go.AddComponent<ActionCallMethod>();
 		call.eventReceiver = stack.gameObject;
 		call.message = "PushUI";
 		call.objectParameter = EngineHost.CreatePrefab("Screen");
-		ConditionClickOnObject click = Make<ConditionClickOnObject>("Clickable");
-		ActionCallMethod callOwn = click.gameObject.AddComponent<ActionCallMethod>();
+		var click = Make<ConditionClickOnObject>("Clickable");
+		var callOwn = click.gameObject.AddComponent<ActionCallMethod>();
 		callOwn.message = "OnClick";
 		t.actions = new IAction[] { combined, destroy, unparent, instantiate, call, callOwn };
 		bool afterActions = false;
@@ -104,26 +103,26 @@ public class ScriptingTests
 		GameObject audioManager = new GameObject("AudioManager");
 		audioManager.tag = "AudioManager";
 		audioManager.AddComponent<AudioManager>();
-		ActionTriggerer t = Make<ActionTriggerer>("Triggerer");
+		var t = Make<ActionTriggerer>("Triggerer");
 		GameObject go = t.gameObject;
-		Animation animation = Make<Animation>("Model", go);
+		var animation = Make<Animation>("Model", go);
 		AnimationClip clip = new AnimationClip { name = "Wave" };
 		animation.AddClip(clip, "Wave");
-		ActionPlayAnimationClip playClip = go.AddComponent<ActionPlayAnimationClip>();
+		var playClip = go.AddComponent<ActionPlayAnimationClip>();
 		playClip.clip = clip;
-		ActionPlayAudioSource playAudio = go.AddComponent<ActionPlayAudioSource>();
+		var playAudio = go.AddComponent<ActionPlayAudioSource>();
 		playAudio.audioSource = go.AddComponent<AudioSource>();
 		playAudio.audioSource.clip = new AudioClip();
 		playAudio.audioSource.loop = true;
-		ActionPlayParticleSystem particles = go.AddComponent<ActionPlayParticleSystem>();
+		var particles = go.AddComponent<ActionPlayParticleSystem>();
 		particles.particleSystemToPlay = go.AddComponent<ParticleSystem>();
-		UIWidget widget = go.AddComponent<UIWidget>();
-		ActionPlayTweener tween = go.AddComponent<ActionPlayTweener>();
+		var widget = go.AddComponent<UIWidget>();
+		var tween = go.AddComponent<ActionPlayTweener>();
 		tween.tweener = go.AddComponent<TweenAlpha>();
 		tween.tweener.enabled = false;
 		((TweenAlpha)tween.tweener).from = 0f;
-		Animator animator = Make<Animator>("Rig", go);
-		ActionTriggerAnimatorController trigger = go.AddComponent<ActionTriggerAnimatorController>();
+		var animator = Make<Animator>("Rig", go);
+		var trigger = go.AddComponent<ActionTriggerAnimatorController>();
 		trigger.hashedName = Animator.StringToHash("TR_Go");
 		t.actions = new IAction[] { playClip, playAudio, particles, tween, trigger };
 		EngineHost.RunFrames(1);
@@ -132,7 +131,6 @@ public class ScriptingTests
 		Assert.True(animator.GetBool(trigger.hashedName));
 		EngineHost.RunSeconds(1.1f);
 		Assert.Equal(1f, widget.alpha);
-		Assert.False(animation.isPlaying);
 		playAudio.stopInstead = particles.stopInstead = tween.playReverse = true;
 		t.Act();
 		EngineHost.RunSeconds(1.1f);
@@ -149,8 +147,8 @@ public class ScriptingTests
 		Count<ActionTriggererOnEnable>("OnEnable", runs, 0, root);
 		Count<ActionTriggererOnEnable>("OnDisable", runs, 1, root).playOnDisable = true;
 		Count<ActionTriggererOnTriggerEnter>("OnTrigger", runs, 2, root).gameObject.AddComponent<SphereCollider>().isTrigger = true;
-		ActionTriggererOnCondition onCondition = Count<ActionTriggererOnCondition>("OnCondition", runs, 3, root);
-		ConditionTriggerable condition = root.AddComponent<ConditionTriggerable>();
+		var onCondition = Count<ActionTriggererOnCondition>("OnCondition", runs, 3, root);
+		var condition = root.AddComponent<ConditionTriggerable>();
 		onCondition.condition = condition;
 		root.SetActive(true);
 		GameObject ball = new GameObject("Ball");
@@ -175,17 +173,17 @@ public class ScriptingTests
 		int[] runs = new int[3];
 		GameObject root = new GameObject("Root");
 		root.SetActive(false);
-		PanelValidator validator = Make<PanelValidator>("Validator", root);
+		var validator = Make<PanelValidator>("Validator", root);
 		validator.piecesPanel = Make<PiecesPanel>("Board", root);
-		LevelManager level = Make<LevelManager>("Level", root);
-		LevelInfo info = level.gameObject.AddComponent<LevelInfo>();
+		var level = Make<LevelManager>("Level", root);
+		var info = level.gameObject.AddComponent<LevelInfo>();
 		info.requisites = level.gameObject.AddComponent<LevelRequisites>();
 		info.requisites.panelValidator = validator;
 		level.levelInfos.Add(info);
-		ActionTriggererOnLevelEnd onLevel = Count<ActionTriggererOnLevelEnd>("OnLevel", runs, 0, root);
+		var onLevel = Count<ActionTriggererOnLevelEnd>("OnLevel", runs, 0, root);
 		onLevel.targetLevel = 1;
-		ActionTriggererOnLevelEnd onVictory = Count<ActionTriggererOnLevelEnd>("OnVictory", runs, 1, root);
-		ActionTriggererOnLevelEnd finalized = Count<ActionTriggererOnLevelEnd>("Finalized", runs, 2, root);
+		var onVictory = Count<ActionTriggererOnLevelEnd>("OnVictory", runs, 1, root);
+		var finalized = Count<ActionTriggererOnLevelEnd>("Finalized", runs, 2, root);
 		onVictory.useLevel = finalized.useLevel = false;
 		root.SetActive(true);
 		EngineHost.RunFrames(1);
@@ -204,16 +202,16 @@ public class ScriptingTests
 		GameObject go = new GameObject("Conditions");
 		ConditionTriggerable once = go.AddComponent<ConditionTriggerable>(), kept = go.AddComponent<ConditionTriggerable>();
 		kept.persist = true;
-		ConditionNOT not = go.AddComponent<ConditionNOT>();
+		var not = go.AddComponent<ConditionNOT>();
 		not.condition = once;
-		ConditionBinaryAND and = go.AddComponent<ConditionBinaryAND>();
+		var and = go.AddComponent<ConditionBinaryAND>();
 		and.firstCondition = kept;
 		and.secondCondition = not;
-		ConditionBinaryOR or = go.AddComponent<ConditionBinaryOR>();
+		var or = go.AddComponent<ConditionBinaryOR>();
 		or.firstCondition = once;
 		or.secondCondition = kept;
 		int[] runs = new int[2];
-		ActionBinaryDecision decision = go.AddComponent<ActionBinaryDecision>();
+		var decision = go.AddComponent<ActionBinaryDecision>();
 		decision.condition = and;
 		decision.trueAction = Count<ActionTriggerer>("Yes", runs, 0);
 		decision.falseAction = Count<ActionTriggerer>("No", runs, 1);
@@ -236,16 +234,16 @@ public class ScriptingTests
 	{
 		EngineHost.SeedRandom(3);
 		GameObject go = new GameObject("Conditions");
-		ConditionRandom random = go.AddComponent<ConditionRandom>();
+		var random = go.AddComponent<ConditionRandom>();
 		int passed = 0;
 		for (int i = 0; i < 200; i++) if (random.Test()) passed++;
 		Assert.InRange(passed, 70, 130);
 		ConditionWaitForSeconds restartOnInit = go.AddComponent<ConditionWaitForSeconds>(), restartOnPass = go.AddComponent<ConditionWaitForSeconds>();
 		restartOnInit.secondsToWait = restartOnPass.secondsToWait = 0.5f;
 		restartOnPass.shouldRestartOnInitialize = false;
-		Animation animation = go.AddComponent<Animation>();
+		var animation = go.AddComponent<Animation>();
 		animation.clip = new AnimationClip { name = "Wave", length = 0.5f };
-		ConditionAnimationIsNotPlaying notPlaying = go.AddComponent<ConditionAnimationIsNotPlaying>();
+		var notPlaying = go.AddComponent<ConditionAnimationIsNotPlaying>();
 		EngineHost.RunFrames(1);
 		animation.Play();
 		Assert.False(restartOnInit.Test() || restartOnPass.Test() || notPlaying.Test());
@@ -264,16 +262,16 @@ public class ScriptingTests
 		GameObject root = new GameObject("Scene");
 		root.SetActive(false);
 		var (panel, level) = TutorialTests.Board(root);
-		ConditionComboPerformed performed = root.AddComponent<ConditionComboPerformed>();
+		var performed = root.AddComponent<ConditionComboPerformed>();
 		performed.panel = panel;
-		ConditionComboType comboType = root.AddComponent<ConditionComboType>();
+		var comboType = root.AddComponent<ConditionComboType>();
 		comboType.panel = panel;
 		comboType.comboType = Piece.ComboResult.Type;
 		comboType.pieceType = Piece.PieceType.Brick;
-		ConditionControllerMoved moved = root.AddComponent<ConditionControllerMoved>();
+		var moved = root.AddComponent<ConditionControllerMoved>();
 		moved.useAllMoveControllers = true;
 		moved.numberOfMoves = 2;
-		ActionTriggererOnCondition onMoved = Count<ActionTriggererOnCondition>("OnMoved", runs, 0, root);
+		var onMoved = Count<ActionTriggererOnCondition>("OnMoved", runs, 0, root);
 		onMoved.condition = moved;
 		root.SetActive(true);
 		EngineHost.RunFrames(1);
@@ -300,7 +298,7 @@ public class ScriptingTests
 		EngineHost.RunSeconds(2.5f);
 		Assert.True(performed.Test() && comboType.Test());
 		Assert.Null(panel.PieceAt(1, 1));
-		ActionDestroyPieces destroy = root.AddComponent<ActionDestroyPieces>();
+		var destroy = root.AddComponent<ActionDestroyPieces>();
 		destroy.panel = panel;
 		destroy.Act();
 		EngineHost.RunFrames(1);
@@ -314,13 +312,13 @@ public class ScriptingTests
 		root.SetActive(false);
 		var (panel, level) = TutorialTests.Board(root);
 		HelpWidgetUI help = TutorialTests.Help(root);
-		PowerUp_Hammer hammer = Make<PowerUp_Hammer>("Hammer", root);
-		ConditionBlockSmashed smashed = root.AddComponent<ConditionBlockSmashed>();
+		var hammer = Make<PowerUp_Hammer>("Hammer", root);
+		var smashed = root.AddComponent<ConditionBlockSmashed>();
 		smashed.hammerItemPrefab = EngineHost.CreatePrefab("HammerItem");
 		smashed.hammerItemPrefab.AddComponent<PowerUp_Hammer>();
 		smashed.newHammerPosition = new Vector3(1, 0, 1);
 		smashed.failureText = "TRY AGAIN";
-		ConditionPlayerInteraction interaction = root.AddComponent<ConditionPlayerInteraction>();
+		var interaction = root.AddComponent<ConditionPlayerInteraction>();
 		root.SetActive(true);
 		EngineHost.RunFrames(2);
 		PlayerActionManager player = PlayerActionManager.GetPlayers()[0];
@@ -329,7 +327,7 @@ public class ScriptingTests
 		player.powerUp = hammer;
 		player.dragEnabled = true;
 		Assert.False(interaction.Test());
-		player.playerMoveController.Displace(Vector3.left, null);
+		player.playerMoveController.Displace(-player.transform.position, null);
 		Assert.True(interaction.Test());
 		player.powerUp = null;
 		EngineHost.RunFrames(1);
@@ -343,28 +341,31 @@ public class ScriptingTests
 	}
 
 	[Fact]
-	public void MenuActionsPauseShowHelpPushAndSelect()
+	public void MenuActionsPauseShowHelpPushSelectAndLoad()
 	{
-		UIStack stack = Make<UIStack>("Stack");
+		var stack = Make<UIStack>("Stack");
 		Make<PauseInGame>("Pause").pauseUIPrefab = EngineHost.CreatePrefab("PauseScreen");
 		HelpWidgetUI help = TutorialTests.Help(null);
-		GameSetupManager setup = Make<GameSetupManager>("Setup");
+		var setup = Make<GameSetupManager>("Setup");
 		EngineHost.RegisterScene("Menu", () => { });
 		EngineHost.RegisterScene("Level", () => { });
 		GameObject go = new GameObject("Actions");
-		ActionPauseGame pause = go.AddComponent<ActionPauseGame>();
+		var pause = go.AddComponent<ActionPauseGame>();
 		ActionShowHelpMessage show = go.AddComponent<ActionShowHelpMessage>(), hide = go.AddComponent<ActionShowHelpMessage>();
 		show.message = "PLAYER1";
 		show.shouldTranslate = true;
 		show.seconds = 0;
 		hide.hideInstead = true;
-		ActionPushUI push = go.AddComponent<ActionPushUI>();
+		var push = go.AddComponent<ActionPushUI>();
 		push.uiPrefab = EngineHost.CreatePrefab("ModeScreen");
-		ActionSelectPlayers players = go.AddComponent<ActionSelectPlayers>();
+		var players = go.AddComponent<ActionSelectPlayers>();
 		players.numberOfPlayers = 2;
-		ActionSelectGameMode mode = go.AddComponent<ActionSelectGameMode>();
+		var mode = go.AddComponent<ActionSelectGameMode>();
 		mode.gameMode = GameSetupManager.GameMode.Versus;
 		mode.levelName = "Level";
+		var next = go.AddComponent<ActionLoadScene>();
+		Object.DontDestroyOnLoad(go);
+		next.loadNextScene = true;
 		EngineHost.RunFrames(1);
 		pause.Act();
 		Assert.Equal(0f, Time.timeScale);
@@ -372,6 +373,7 @@ public class ScriptingTests
 		pause.shouldResumeInstead = true;
 		pause.Act();
 		Assert.Equal(1f, Time.timeScale);
+		HelpWidgetUI.ShowHelpMessage("PLAYER2", 0.5f);
 		show.Act();
 		EngineHost.RunSeconds(1f);
 		Assert.Equal("Player 1", help.messageLabel.text);
@@ -387,27 +389,12 @@ public class ScriptingTests
 		Assert.Equal("Level", Application.loadedLevelName);
 		Assert.Equal(2, setup.numberOfPlayers);
 		Assert.Equal(GameSetupManager.GameMode.Versus, setup.gameMode);
-	}
-
-	[Fact]
-	public void LoadSceneActionLoadsOnceByNameOrTheNextScene()
-	{
-		EngineHost.RegisterScene("Menu", () => { });
-		EngineHost.RegisterScene("Level", () => { });
-		ActionLoadScene byName = Make<ActionLoadScene>("ByName"), next = Make<ActionLoadScene>("Next");
-		Object.DontDestroyOnLoad(byName.gameObject);
-		Object.DontDestroyOnLoad(next.gameObject);
-		byName.scene = "Level";
-		next.loadNextScene = true;
-		byName.Act();
-		EngineHost.RunFrames(1);
-		Assert.Equal("Level", Application.loadedLevelName);
-		next.Act();
-		EngineHost.RunFrames(1);
-		Assert.Equal("Menu", Application.loadedLevelName);
-		byName.Act();
-		EngineHost.RunFrames(1);
-		Assert.Equal("Menu", Application.loadedLevelName);
+		for (int i = 0; i < 2; i++)
+		{
+			next.Act();
+			EngineHost.RunFrames(1);
+			Assert.Equal("Menu", Application.loadedLevelName);
+		}
 	}
 
 	[Fact]

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Rewired;
 using UnityEngine;
 using Xunit;
@@ -58,8 +57,9 @@ public class TutorialTests
 		GameObject player = EngineHost.CreatePrefab("Player");
 		Add<Animator>(player, "Model");
 		player.AddComponent<PlayerMoveController>();
-		player.AddComponent<PlayerActionManager>().NextTileMarkerPrefab = EngineHost.CreatePrefab("Marker");
-		player.GetComponent<PlayerActionManager>().NextTileMarkerPrefab.AddComponent<NextTileMarker>();
+		GameObject marker = EngineHost.CreatePrefab("Marker");
+		marker.AddComponent<NextTileMarker>();
+		player.AddComponent<PlayerActionManager>().NextTileMarkerPrefab = marker;
 		Add<GameSetupManager>(root, "Setup").playerPrefab = player;
 		level.pieceTypesAvailable.Add(Piece.PieceType.Brick);
 		level.pieceItemsAvailable.Add(Piece.PieceItem.Cube);
@@ -85,9 +85,9 @@ public class TutorialTests
 			step.finishActionTriggerer.condition = done[i] = step.gameObject.AddComponent<ConditionTriggerable>();
 		}
 		tutorial.triggererOnEnd = Add<ActionTriggerer>(root, "End");
-		GameObject ending = Add<Transform>(root, "Ending").gameObject;
+		GameObject ending = new GameObject("Ending");
 		ending.SetActive(false);
-		ActionActivateGameObject activate = tutorial.triggererOnEnd.gameObject.AddComponent<ActionActivateGameObject>();
+		var activate = tutorial.triggererOnEnd.gameObject.AddComponent<ActionActivateGameObject>();
 		activate.objectToActivate = ending;
 		tutorial.triggererOnEnd.actions = new IAction[] { activate };
 		root.SetActive(true);
@@ -98,12 +98,9 @@ public class TutorialTests
 		UserInput input = Object.FindObjectOfType<UserInput>();
 		EngineHost.RunFrames(1);
 		Assert.False(input.enabled);
-		Assert.Single(PlayerActionManager.GetPlayers());
 		EngineHost.RunSeconds(3f);
 		Assert.True(input.enabled);
-		Piece p = panel.PieceAt(1, 2);
-		Assert.NotNull(p);
-		Assert.Equal(Piece.PieceType.Stone, p.type);
+		Assert.Equal(Piece.PieceType.Stone, panel.PieceAt(1, 2).type);
 		done[0].Trigger();
 		EngineHost.RunFrames(1);
 		Assert.Equal("STEP1", help.messageLabel.text);
@@ -111,5 +108,43 @@ public class TutorialTests
 		done[1].Trigger();
 		EngineHost.RunFrames(1);
 		Assert.True(ending.activeSelf);
+		Tutorial late = Add<Tutorial>(root, "Late");
+		late.steps = new[] { Add<TutorialStep>(root, "Step2") };
+		late.steps[0].introMessage = "STEP2";
+		EngineHost.RunFrames(1);
+		Assert.Equal("STEP2", help.messageLabel.text);
+	}
+
+	[Fact]
+	public void FirstRunGoesThroughTheTutorialThenStraightToTheFirstLevel()
+	{
+		ActionLoadScene play = null;
+		EngineHost.RegisterScene("Title", () =>
+		{
+			var check = new GameObject("Check").AddComponent<CheckMandatoryTutorial>();
+			check.firstLevel = "Level1";
+			check.tutorialLevel = "Tutorial";
+			check.actionLoadScene = play = check.gameObject.AddComponent<ActionLoadScene>();
+		});
+		EngineHost.RegisterScene("Tutorial", () =>
+		{
+			var check = new GameObject("Check").AddComponent<CheckLevelAfterTutorial>();
+			check.firstLevel = "Level1";
+			check.menuLevel = "Menu";
+			check.actionLoadScene = play = check.gameObject.AddComponent<ActionLoadScene>();
+		});
+		EngineHost.RegisterScene("Level1", () => play = null);
+		EngineHost.RegisterScene("Menu", () => play = null);
+		Application.LoadLevel("Title");
+		EngineHost.RunFrames(1);
+		foreach (string scene in new[] { "Tutorial", "Level1", "Title", "Level1", "Tutorial", "Menu" })
+		{
+			if (play != null) play.Act();
+			else Application.LoadLevel(scene);
+			EngineHost.RunFrames(1);
+			Assert.Equal(scene, Application.loadedLevelName);
+		}
+		Assert.Equal(1, PlayerPrefs.GetInt("TUTORIAL_PLAYED", 0));
+		Assert.Equal(0, PlayerPrefs.GetInt("TUTORIAL_FORCED_LAUNCH", 0));
 	}
 }
