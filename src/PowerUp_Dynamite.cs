@@ -111,6 +111,8 @@ public class PowerUp_Dynamite : PowerUp
 
 	public void Explode()
 	{
+		isWaitingToExplode = false;
+		StopAllCoroutines();
 		StartCoroutine (InternalExplode());
 	}
 
