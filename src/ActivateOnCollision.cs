@@ -12,7 +12,7 @@ public class ActivateOnCollision : MonoBehaviour
         if (orientToCollision)
         {
             Vector3 normal = collision.contacts[0].normal;
-            objectToActivate.transform.LookAt(normal);
+            objectToActivate.transform.LookAt(objectToActivate.transform.position + normal);
         }
 
         objectToActivate.SetActive(true);

@@ -13,7 +13,7 @@ public class HitEntitiesInside : MonoBehaviour {
 			var tr = other.transform;
 			if (tr.root == transform.root)
 				continue;
-			tr.BroadcastMessage ("ObjectFeltOnTop", transform, SendMessageOptions.DontRequireReceiver);
+			tr.BroadcastMessage ("ObjectFellOnTop", transform, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

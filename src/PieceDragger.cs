@@ -5,7 +5,7 @@ public class PieceDragger : MonoBehaviour {
     public float minimunDragSpeed = 1f; // In game units
 
     void OnDrag(Vector2 delta) {
-		if (moveController == null || moveController.targetTile != null)
+		if (moveController == null || moveController.targetTile == null)
 			return;
 		float dragSpeed = delta.magnitude;
 		if (dragSpeed * Time.deltaTime > minimunDragSpeed)

@@ -5,9 +5,9 @@ using Xunit;
 
 public class PowerUpTests
 {
-	PiecesPanel panel;
-	PieceCreator creator;
-	PlayerActionManager player;
+	internal static PiecesPanel panel;
+	internal static PieceCreator creator;
+	internal static PlayerActionManager player;
 
 	public PowerUpTests()
 	{
@@ -17,7 +17,7 @@ public class PowerUpTests
 		Firework.hitListeners = null;
 	}
 
-	void Load(System.Action<GameObject> extra = null)
+	internal static void Load(System.Action<GameObject> extra = null)
 	{
 		LevelScene.Register(root =>
 		{
@@ -40,7 +40,7 @@ public class PowerUpTests
 		player = Object.FindObjectOfType<PlayerActionManager>();
 	}
 
-	static GameObject Child(GameObject parent, string name, Vector3 at)
+	internal static GameObject Child(GameObject parent, string name, Vector3 at = default)
 	{
 		GameObject child = new GameObject(name);
 		child.transform.SetParent(parent.transform, false);
@@ -48,7 +48,7 @@ public class PowerUpTests
 		return child;
 	}
 
-	static BoxCollider Trigger(GameObject go, float size)
+	internal static BoxCollider Trigger(GameObject go, float size)
 	{
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.isTrigger = true;
@@ -67,13 +67,12 @@ public class PowerUpTests
 		Trigger(head, 0.5f).enabled = false;
 		head.AddComponent<AreaRangeDetector>().enabled = false;
 		GameObject item = EngineHost.CreatePrefab("HammerItem");
-		item.AddComponent<Animator>();
 		Trigger(item, 0.5f);
 		item.AddComponent<PowerUp_Hammer>().hammerPrefab = hammer;
 		return item;
 	}
 
-	static void Walk(int axis, float value, int steps)
+	internal static void Walk(int axis, float value, int steps)
 	{
 		for (int i = 0; i < steps; i++)
 		{
@@ -94,12 +93,10 @@ public class PowerUpTests
 	static GameObject DynamiteItem(float fuse, bool blast)
 	{
 		GameObject lit = EngineHost.CreatePrefab("Dynamite");
-		lit.AddComponent<AudioSource>();
-		Child(lit, "Mesh", Vector3.zero).AddComponent<MeshRenderer>();
 		Trigger(lit, 0.5f);
 		if (blast)
 		{
-			ParticleSystem particles = Child(lit, "Blast", Vector3.zero).AddComponent<ParticleSystem>();
+			ParticleSystem particles = Child(lit, "Blast").AddComponent<ParticleSystem>();
 			particles.loop = false;
 			particles.duration = 1f;
 		}
@@ -113,8 +110,9 @@ public class PowerUpTests
 		return item;
 	}
 
-	GameObject Put(GameObject prefab, PieceTile tile)
+	GameObject Put(GameObject prefab, PieceTile tile = null)
 	{
+		tile = tile ?? player.playerMoveController.tile;
 		GameObject copy = Object.Instantiate(prefab);
 		copy.transform.position = tile.transform.position;
 		EngineHost.RunFrames(2);
@@ -129,7 +127,7 @@ public class PowerUpTests
 		EngineHost.RunFrames(1);
 	}
 
-	// A tile d steps from the player's corner toward the middle (dx, dy each 0 or 1).
+	// The tile dx, dy steps from the player's corner toward the middle.
 	PieceTile Toward(int dx, int dy)
 	{
 		PieceTile at = player.playerMoveController.tile;
@@ -197,7 +195,7 @@ public class PowerUpTests
 	public void HeldPowerUpIsKeptAcrossLoadsForTheSamePlayer()
 	{
 		Load();
-		Put(HammerItem(), player.playerMoveController.tile);
+		Put(HammerItem());
 		PowerUp held = player.powerUp;
 		Application.LoadLevel(LevelScene.Name);
 		EngineHost.RunFrames(2);
@@ -236,7 +234,7 @@ public class PowerUpTests
 		PieceTile front = Toward(0, 1);
 		player.transform.forward = front.transform.position - player.transform.position;
 		Piece piece = creator.CreatePieceAt(front.x, front.y, Piece.PieceType.Stone, Piece.PieceItem.Saw);
-		Put(HammerItem(), player.playerMoveController.tile);
+		Put(HammerItem());
 		List<Transform> hits = new List<Transform>();
 		PowerUp_Hammer.hitListeners += (hammer, target) => hits.Add(target);
 		EngineHost.RunSeconds(2f);
@@ -264,7 +262,7 @@ public class PowerUpTests
 		PieceTile corner = player.playerMoveController.tile;
 		Piece near = creator.CreatePieceAt(Toward(1, 1).x, Toward(1, 1).y, Piece.PieceType.Stone, Piece.PieceItem.Saw);
 		Piece far = creator.CreatePieceAt(Toward(2, 2).x, Toward(2, 2).y, Piece.PieceType.Water, Piece.PieceItem.Shovel);
-		Put(DynamiteItem(2f, false), corner);
+		Put(DynamiteItem(2f, false));
 		int pieces = -1;
 		PowerUp_Dynamite.explodeListeners += (dynamite, targets, count) => pieces = count;
 		EngineHost.RunSeconds(2f);
@@ -289,7 +287,7 @@ public class PowerUpTests
 	{
 		Load();
 		PieceTile corner = player.playerMoveController.tile;
-		Put(DynamiteItem(2.5f, true), corner);
+		Put(DynamiteItem(2.5f, true));
 		int explosions = 0;
 		PowerUp_Dynamite.explodeListeners += (dynamite, targets, count) => explosions++;
 		Press(ActionKeys.Use);
@@ -308,11 +306,11 @@ public class PowerUpTests
 	{
 		Load();
 		PieceTile corner = player.playerMoveController.tile;
-		Put(DynamiteItem(5f, false), corner);
+		Put(DynamiteItem(5f, false));
 		Press(ActionKeys.Use);
 		PowerUp lit = player.powerUp;
 		Walk(InputMappings.Horizontal, corner.x == 0 ? 1 : -1, 1);
-		Put(HammerItem(), player.playerMoveController.tile);
+		Put(HammerItem());
 		PowerUp held = player.powerUp;
 		GameObject floor = Put(HammerItem(), Toward(3, 0));
 
@@ -331,17 +329,17 @@ public class PowerUpTests
 	{
 		GameObject slot = EngineHost.CreatePrefab("Slot");
 		PlayerItemUI ui = slot.AddComponent<PlayerItemUI>();
-		ui.playerLabel = Child(slot, "Label", Vector3.zero).AddComponent<UILabel>();
-		ui.powerUpSprite = Child(slot, "Sprite", Vector3.zero).AddComponent<UISprite>();
-		ui.player1BackgroundSprite = Child(slot, "P1", Vector3.zero).AddComponent<UISprite>();
-		ui.player2BackgroundSprite = Child(slot, "P2", Vector3.zero).AddComponent<UISprite>();
+		ui.playerLabel = Child(slot, "Label").AddComponent<UILabel>();
+		ui.powerUpSprite = Child(slot, "Sprite").AddComponent<UISprite>();
+		ui.player1BackgroundSprite = Child(slot, "P1").AddComponent<UISprite>();
+		ui.player2BackgroundSprite = Child(slot, "P2").AddComponent<UISprite>();
 		ui.player1BackgroundSprite.enabled = ui.player2BackgroundSprite.enabled = false;
-		Load(root => Child(root, "Inventory", Vector3.zero).AddComponent<PlayersInventoryUI>().playerItemUIPrefab = slot);
+		Load(root => Child(root, "Inventory").AddComponent<PlayersInventoryUI>().playerItemUIPrefab = slot);
 		PlayersInventoryUI inventory = Object.FindObjectOfType<PlayersInventoryUI>();
 		PlayerItemUI shown = inventory.GetComponentsInChildren<PlayerItemUI>(true)[0];
 		bool hidden = !shown.gameObject.activeSelf;
 
-		Put(HammerItem(), player.playerMoveController.tile);
+		Put(HammerItem());
 
 		Assert.Equal(1, inventory.transform.childCount);
 		Assert.True(hidden);
@@ -378,7 +376,7 @@ public class PowerUpTests
 		Load(root =>
 		{
 			root.GetComponentsInChildren<LevelManager>(true)[0].startOnInitialize = false;
-			TwinsController twins = Child(root, "Twins", Vector3.zero).AddComponent<TwinsController>();
+			TwinsController twins = Child(root, "Twins").AddComponent<TwinsController>();
 			twins.panel = root.GetComponentsInChildren<PiecesPanel>(true)[0];
 			twins.specialPieceType = Piece.PieceType.Magic;
 			twins.tileEffectPrefab = EngineHost.CreatePrefab("TileEffect");
