@@ -385,9 +385,9 @@ public class PowerUpTests
 		LevelManager.instance.StartLevel();
 		GameObject prefab = PiecePrefab<MagicPiece>(false);
 		List<MagicPiece> pieces = new List<MagicPiece>();
-		for (int i = 0; i < 25; i++)
+		for (int i = 0; i < panel.rows * panel.columns; i++)
 		{
-			pieces.Add(Magic(prefab, i % 5, i / 5));
+			pieces.Add(Magic(prefab, i % panel.columns, i / panel.columns));
 		}
 		EngineHost.RunFrames(2);
 
