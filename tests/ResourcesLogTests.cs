@@ -87,6 +87,7 @@ public class ResourcesLogTests
 		Console.SetOut(output);
 		try
 		{
+			Log.DebugLevel = LogLevel.LogError;
 			Log.Debug("d1");
 			Log.Warn("w1");
 			Log.Error("e1");
