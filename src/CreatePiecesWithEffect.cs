@@ -40,7 +40,7 @@ public class CreatePiecesWithEffect : MonoBehaviour
 
 	public void CreatePieces()
 	{
-		StopCoroutine( InternalCreatePieces() );
+		StopAllCoroutines();
 		StartCoroutine( InternalCreatePieces() );
 	}
 

@@ -55,7 +55,7 @@ public class NextTileMarker : MonoBehaviour {
 			}
 			activeTileMarker.material.SetFloat ("_Opacity", alpha);
 
-			if (mTime < fadeoutTime) {
+			if (mTime < 1f) {
 				mTime += Time.deltaTime / fadeoutTime;
 			} else {
 				mTime = 0;

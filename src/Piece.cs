@@ -131,8 +131,17 @@ public class Piece : MonoBehaviour
 	}
 
 	protected virtual void Start() {
-		type = type;
-		item = item;
+		// The setters skip an unchanged value: a part with no look yet is cleared first, so it gets one.
+		PieceType startType = mType;
+		PieceItem startItem = mItem;
+		if ( pieceParent != null && pieceParent.childCount == 0 ) {
+			mType = PieceType.None;
+		}
+		if ( itemParent != null && itemParent.childCount == 0 ) {
+			mItem = PieceItem.None;
+		}
+		type = startType;
+		item = startItem;
 
 		if ( creationListeners != null ) {
 			creationListeners( this );

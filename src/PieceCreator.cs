@@ -233,7 +233,7 @@ public class PieceCreator : MonoBehaviour
 		Piece scriptAtPrefab = prefabToClone.GetComponent<Piece>();
 		Piece pieceScript = null;
 		if ( scriptAtPrefab != null ) {
-			pieceScript = CreatePiece( scriptAtPrefab.type, scriptAtPrefab.item, prefabToClone );
+			pieceScript = CreatePieceAt( tile.x, tile.y, scriptAtPrefab.type, scriptAtPrefab.item, prefabToClone );
 		} else {
 			pieceScript = CreatePiece( prefabToClone );
 		}

@@ -135,9 +135,9 @@ public class PiecesPanel : MonoBehaviour
 		{
 			for (int col = 0; col < columns; col++)
 			{
-				PieceTile t = gridTiles[row * columns + col].AddMissingComponent<PieceTile>();
-				t.x = row;
-				t.y = col;
+				PieceTile t = gridTiles[col * rows + row].AddMissingComponent<PieceTile>();
+				t.x = col;
+				t.y = row;
                 t.panel = this;
 
 				// Create the outer border
@@ -151,7 +151,7 @@ public class PiecesPanel : MonoBehaviour
 					k++;
 				}
 
-				tiles [row * columns + col] = t;
+				tiles [col * rows + row] = t;
 			}
 		}
 

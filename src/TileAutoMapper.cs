@@ -1,5 +1,5 @@
 /*
- * Builds the tiles of a board as children of this object: rows along x, columns along z and
+ * Builds the tiles of a board as children of this object: columns along x, rows along z and
  * height levels along y, spaced by tileSize and centred on this object. Each tile is a copy of
  * tilePrefab (or a bare object) with a PieceTile and a box collider just below its surface, on the
  * tile layer of the PiecesPanel it belongs to, since the panel and the object droppers find tiles
@@ -45,9 +45,9 @@ public class TileAutoMapper : MonoBehaviour
 		}
 
 		tile.name = "Tile " + row + "_" + col;
-		tile.transform.localPosition = new Vector3((row - (rows - 1) * 0.5f) * size.x,
+		tile.transform.localPosition = new Vector3((col - (cols - 1) * 0.5f) * size.x,
 		                                           level * size.y,
-		                                           (col - (cols - 1) * 0.5f) * size.z);
+		                                           (row - (rows - 1) * 0.5f) * size.z);
 		tile.layer = TileLayer();
 
 		if (tile.GetComponent<BoxCollider>() == null)

@@ -226,8 +226,8 @@ public class UserInput : MonoBehaviour
 		// SEE IF THERE IS ANY PREFERENCE FOR THIS PLAYER
 		int preferredType = PlayerPrefs.GetInt(UserInputManager.CONTROLLER_TYPE_PREFIX + player.id.ToString(), -1);
 
-		// PREFERENCE 1 MEANS CONTROLLER, ANY OTHER VALUE MEANS KEYBOARD...
-		ControllerType prefTypeN = preferredType == 1 ? ControllerType.Joystick : ControllerType.Keyboard;
+		// PREFERENCE 0 MEANS KEYBOARD, 1 OR NONE YET MEANS CONTROLLER...
+		ControllerType prefTypeN = preferredType != 0 ? ControllerType.Joystick : ControllerType.Keyboard;
 		// BUT IF NO JOYSTICK IS CONNECTED, THEN DEFAULT TYPE SHOULD BE THE KEYBOARD
 		ControllerType myType = joystickDisconnected ? ControllerType.Keyboard : prefTypeN;
 

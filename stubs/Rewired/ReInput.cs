@@ -133,8 +133,8 @@ namespace Rewired
 			{
 				return;
 			}
-			ControllerPreDisconnectEvent?.Invoke(new ControllerStatusChangedEventArgs { controllerId = id, controllerType = ControllerType.Joystick });
 			j.isConnected = false;
+			ControllerPreDisconnectEvent?.Invoke(new ControllerStatusChangedEventArgs { controllerId = id, controllerType = ControllerType.Joystick });
 			connected.Remove(j);
 			foreach (Player p in all)
 			{
