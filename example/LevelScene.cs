@@ -71,6 +71,7 @@ public static class LevelScene
 		player.layer = PlayerLayer;
 		Child(player, "Model").AddComponent<Animator>();
 		Child(player, "Reaction").AddComponent<ReactToObjectFalling>();
+		player.AddComponent<LookAtPosition>();
 		player.AddComponent<PlayerMoveController>().piecesLayerMask = 1 << PieceLayer;
 		PlayerActionManager actions = player.AddComponent<PlayerActionManager>();
 		actions.NextTileMarkerPrefab = marker;

@@ -19,7 +19,6 @@ public class PlayerInputTests
 		{
 			root.GetComponentsInChildren<PieceCreator>(true)[0].startingPieces = 0;
 			root.GetComponentsInChildren<PieceCreator>(true)[0].timeBetweenBlocks = 1000f;
-			GameSetupManager.instance.playerPrefab.AddComponent<LookAtPosition>();
 		});
 		Application.LoadLevel(LevelScene.Name);
 		EngineHost.RunFrames(2);
