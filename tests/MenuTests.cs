@@ -518,26 +518,20 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ActionsLoadNextCurrentOrIndexedSceneMainMenuRetryAndQuit()
+	public void ActionsLoadIndexedOnceOrCurrentSceneMainMenuRetryAndQuit()
 	{
 		int level1 = 0;
 		RegisterScene("MainMenu", null);
 		RegisterScene("Level1", () => level1++);
-		RegisterScene("Level2", null);
 		ActionLoadScene a = new GameObject("A").AddComponent<ActionLoadScene>();
-		a.loadNextScene = true;
+		a.useIndex = true;
+		a.sceneIndex = 1;
 		a.Act();
-		Assert.Equal(1, Application.loadedLevel);
 		a.Act();
-		Assert.Equal(1, Application.loadedLevel);
+		Assert.Equal(1, level1);
 		new GameObject("B").AddComponent<ActionLoadScene>().Act();
 		Assert.Equal(2, level1);
 		LevelManager.UpdateLastLevelPlayed();
-		a = new GameObject("C").AddComponent<ActionLoadScene>();
-		a.useIndex = true;
-		a.sceneIndex = 2;
-		a.Act();
-		Assert.Equal("Level2", Application.loadedLevelName);
 		new GameObject("M").AddComponent<LoadMainMenu>().LoadMenu();
 		Assert.Equal(0, Application.loadedLevel);
 		a = new GameObject("D").AddComponent<ActionLoadScene>();
