@@ -29,7 +29,7 @@ public class HighscoreUI : MonoBehaviour {
 				{
 					float score  = value.score;
 					int minutes = Mathf.FloorToInt(value.score / 60f);
-					scoreLabel.text = string.Format("{0:00}:{1:00}", minutes, score - minutes * 60);
+					scoreLabel.text = string.Format("{0:00}:{1:00}", minutes, (int)(score - minutes * 60));
 				}
 				else
 				{

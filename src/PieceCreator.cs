@@ -47,6 +47,7 @@ public class PieceCreator : MonoBehaviour
 				startingTime = singlePlayerTimeBetweenBlocks;
 			}
 		}
+		timeBetweenBlocks = startingTime;
 
 
 		if ( panel == null || piecePrefab == null ) {

@@ -49,22 +49,20 @@ public class RequisiteUI : MonoBehaviour
 
 	public void UpdateUI()
 	{
+		if(requisite.currentAmount <= 0 && animator != null)
+		{
+			// Clears a pending shown trigger so it can't fire after the done one.
+			animator.ResetTrigger(hashedTrigger_RequisiteShown);
+			animator.SetTrigger(hashedTrigger_RequisiteDone);
+			return;
+		}
 		if(callOnUpdate != null)
 		{
 			callOnUpdate.Invoke();
 		}
 		if(requisite.currentAmount <= 0)
 		{
-			if(animator != null)
-			{
-				// Clears a pending shown trigger so it can't fire after the done one.
-				animator.ResetTrigger(hashedTrigger_RequisiteShown);
-				animator.SetTrigger(hashedTrigger_RequisiteDone);
-			}
-			else
-			{
-				Destroy(gameObject);
-			}
+			Destroy(gameObject);
 		}
 		else
 		{

@@ -230,6 +230,7 @@ public class ScoreManager : MonoBehaviour
 
 	public void StoreHighscore(float score)
 	{
+		LoadDataForInfo();
 		// IF NO SCORE, RETURN
 		if (highscores.Count == 0)
 		{

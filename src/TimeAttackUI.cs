@@ -36,7 +36,7 @@ public class TimeAttackUI : MonoBehaviour
 
 		int minutes= Mathf.FloorToInt( totalTime/60f );
 		if(totalTimeLabel!=null) {
-			totalTimeLabel.text= string.Format("{0:00}:{1:00}", minutes, totalTime-minutes*60);
+			totalTimeLabel.text= string.Format("{0:00}:{1:00}", minutes, (int)(totalTime-minutes*60));
 		}
 
 		if(timeLabel!=null) {
@@ -57,7 +57,7 @@ public class TimeAttackUI : MonoBehaviour
 			}
 
 			minutes= Mathf.FloorToInt( currentRecord/60f );
-			recordLabel.text= string.Format("{0:00}:{1:00}", minutes, currentRecord-minutes*60);
+			recordLabel.text= string.Format("{0:00}:{1:00}", minutes, (int)(currentRecord-minutes*60));
 		}
 	}
 }
