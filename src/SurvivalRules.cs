@@ -66,6 +66,10 @@ public class SurvivalRules : MonoBehaviour
 	{
 		LevelManager.instance.startListeners += OnLevelStarted;
 		LevelManager.instance.gameResultListeners += OnLevelEnded;
+		if (LevelManager.instance.hasStarted)
+		{
+			OnLevelStarted(LevelManager.instance.currentLevelInfo);
+		}
 
 		if (PlayerActionManager.GetPlayers().Length == 1)
 		{

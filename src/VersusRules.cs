@@ -139,7 +139,8 @@ public class VersusRules : MonoBehaviour, VersusRequisitesInterface {
 			itemsSet.Add(newItem);
 		}
 		
-		manager.pieceItemsAvailable = new List<Piece.PieceItem>(itemsSet);
+		manager.pieceItemsAvailable.Clear();
+		manager.pieceItemsAvailable.AddRange(itemsSet);
 		
 		HashSet<Piece.PieceType> typesSet = new HashSet<Piece.PieceType>();
 		
@@ -153,7 +154,8 @@ public class VersusRules : MonoBehaviour, VersusRequisitesInterface {
 			typesSet.Add(newType);
 		}
 		
-		manager.pieceTypesAvailable = new List<Piece.PieceType>(typesSet);
+		manager.pieceTypesAvailable.Clear();
+		manager.pieceTypesAvailable.AddRange(typesSet);
 	}
 	
 	protected void LevelLost() {
@@ -170,10 +172,10 @@ public class VersusRules : MonoBehaviour, VersusRequisitesInterface {
 		UpdateTimes();
 		
 		if(panelP1 != null) {
-			panelP1.panelFullListeners += OnPanelFull;
+			panelP1.panelFullListeners = new PiecesPanel.OnPanelFull(OnPanelFull) + panelP1.panelFullListeners;
 		}
 		if(panelP2 != null) {
-			panelP2.panelFullListeners += OnPanelFull;
+			panelP2.panelFullListeners = new PiecesPanel.OnPanelFull(OnPanelFull) + panelP2.panelFullListeners;
 		}
 		
 		PowerUp.RemovePowerUps();

@@ -10,9 +10,9 @@ public class LevelScoreTests
 		EngineHost.Reset();
 	}
 
-	static PieceCreator creator;
+	internal static PieceCreator creator;
 
-	static void Load(System.Action<GameObject> extra = null, params string[] scenesBefore)
+	internal static void Load(System.Action<GameObject> extra = null, params string[] scenesBefore)
 	{
 		foreach (string scene in scenesBefore)
 		{
@@ -29,7 +29,7 @@ public class LevelScoreTests
 		EngineHost.RunFrames(1);
 	}
 
-	static T Get<T>(GameObject root) where T : Component
+	internal static T Get<T>(GameObject root) where T : Component
 	{
 		return root.GetComponentsInChildren<T>(true)[0];
 	}
@@ -57,7 +57,7 @@ public class LevelScoreTests
 	}
 
 	// A 3x3 board with one level asking for amount Water combos.
-	internal static void SmallBoard(GameObject root, int amount)
+	static void SmallBoard(GameObject root, int amount)
 	{
 		PiecesPanel panel = Get<PiecesPanel>(root);
 		panel.rows = panel.columns = 3;
@@ -68,7 +68,7 @@ public class LevelScoreTests
 	}
 
 	// Fills the 3x3 board with Brick and Stone, items alternating, so no combo is made.
-	internal static void FillWithoutCombos()
+	static void FillWithoutCombos()
 	{
 		for (int x = 1; x <= 3; x++)
 		{
