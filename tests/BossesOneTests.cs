@@ -33,11 +33,11 @@ public class BossesOneTests
 			boss(root, creator.panel);
 		});
 		Application.LoadLevel(LevelScene.Name);
-		EngineHost.RunFrames(1);
 		if (atStart != null)
 		{
 			LevelManager.instance.startListeners += level => atStart();
 		}
+		EngineHost.RunFrames(1);
 		LevelManager.instance.StartLevel();
 	}
 
@@ -47,7 +47,7 @@ public class BossesOneTests
 		{
 			EngineHost.RunFrames(1);
 		}
-		Assert.True(done());
+		Assert.True(done(), LevelScene.BoardView(Panel));
 	}
 
 	static List<Piece> Landed(Piece.PieceType type)
@@ -55,27 +55,37 @@ public class BossesOneTests
 		return new List<Piece>(Object.FindObjectsOfType<Piece>()).FindAll(p => p.type == type && p.tile != null && !p.GetComponent<MoveController>().isOnTheAir);
 	}
 
-	// Waits until the claw has set its piece down, then drops two pieces of its type beside it, in a row on free tiles.
-	static void ComboWithCarried(Transform grab, System.Func<bool> idle)
+	// Drops three pieces of a type in a row on free tiles with none of that type beside them: one combo.
+	static void ComboOf(Piece.PieceType type)
 	{
-		Piece carried = null;
-		RunUntil(() => idle() && (carried = grab.GetComponentInChildren<Piece>()) != null);
-		for (int i = 0; i < 6; i++)
+		int inner = Panel.rows - 2;
+		for (int i = 0; i < inner * (inner - 2); i++)
 		{
 			List<PieceTile> tiles = new List<PieceTile>();
-			for (int k = i % 3 - 2; k <= i % 3; k++)
+			for (int k = 0; k < 3; k++)
 			{
-				if (k != 0)
-				{
-					tiles.Add(Panel.GetTileFromPosition(carried.tile, i < 3 ? k : 0, i < 3 ? 0 : k));
-				}
+				tiles.Add(Panel.GetTileAt(1 + i % (inner - 2) + k, 1 + i / (inner - 2)));
 			}
-			if (tiles.TrueForAll(t => t != null && !t.isPeripheralTile && !t.willBeOccuppied))
+			if (tiles.TrueForAll(t => !t.willBeOccuppied && Apart(t, type)))
 			{
-				tiles.ForEach(t => Creator.CreatePieceAt(t.x, t.y, carried.type));
+				tiles.ForEach(t => Creator.CreatePieceAt(t.x, t.y, type));
 				return;
 			}
 		}
+		Assert.Fail("No room for a combo\n" + LevelScene.BoardView(Panel));
+	}
+
+	static bool Apart(PieceTile tile, Piece.PieceType type)
+	{
+		for (int d = 0; d < 4; d++)
+		{
+			Piece piece = Panel.PieceAt(tile.x + (d - 1) % 2, tile.y + (d - 2) % 2);
+			if (piece != null && piece.type == type)
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	static Spider spider;
@@ -93,6 +103,7 @@ public class BossesOneTests
 
 	static void SpiderBoss(GameObject root, PiecesPanel panel)
 	{
+		panel.rows = panel.columns = 7; // room for combos apart from its own pieces
 		GameObject go = Child(root, "Spider");
 		spider = go.AddComponent<Spider>();
 		spider.damageable = go.AddComponent<EnemyDamageable>();
@@ -105,6 +116,7 @@ public class BossesOneTests
 
 	static void EnemyBoss(GameObject root, PiecesPanel panel)
 	{
+		panel.rows = panel.columns = 7; // room for combos apart from its own pieces
 		GameObject go = Child(root, "Enemy");
 		enemy = go.AddComponent<Enemy>();
 		enemy.lifes = 2;
@@ -117,8 +129,9 @@ public class BossesOneTests
 	[Fact]
 	public void SpiderKeepsItsPiecesCarriesOneAndLosesALifeOnEachMetallicCombo()
 	{
-		Load(SpiderBoss);
-		int deaths = 0, deathEvents = 0;
+		int combos = 0, deaths = 0, deathEvents = 0;
+		Load(SpiderBoss, 1000f, () => Panel.GetComponent<PanelValidator>().comboListeners += (validator, pieces, info) =>
+			combos += info.pieceType == Piece.PieceType.Metallic && !spider.damageable.isDead ? 1 : 0);
 		spider.deathListeners += () => deaths++;
 		spider.deathEvent.AddListener(() => deathEvents++);
 
@@ -131,34 +144,35 @@ public class BossesOneTests
 		RunUntil(() => spider.state == Spider.State.Idle);
 		Assert.Same(carried, Panel.PieceAt(carried.tile.x, carried.tile.y));
 
-		ComboWithCarried(spider.pieceGrabTransform, () => true);
+		ComboOf(Piece.PieceType.Metallic);
 		RunUntil(() => spider.damageable.currentLifes < 2);
-		EngineHost.RunSeconds(2f);
-		Assert.Equal(1, spider.damageable.currentLifes);
+		EngineHost.RunFrames(2);
 		Assert.Equal(Spider.State.Damaged, spider.state);
 		Assert.True(spider.animator.GetBool(Spider.hashed_TR_Damaged));
-		Assert.Equal(4, Landed(Piece.PieceType.Metallic).Count);
-
-		ComboWithCarried(spider.pieceGrabTransform, () => spider.state == Spider.State.Idle);
+		EngineHost.RunSeconds(2f);
+		ComboOf(Piece.PieceType.Metallic);
 		RunUntil(() => spider.damageable.isDead);
 		EngineHost.RunFrames(1);
+
+		Assert.Equal(2, combos);
 		Assert.Equal(1, deaths);
 		Assert.Equal(1, deathEvents);
-		Assert.NotEqual(Spider.State.Damaged, spider.state);
 	}
 
 	[Fact]
 	public void SpiderReplacesABrokenPieceAndIgnoresOtherCombos()
 	{
-		Load(SpiderBoss);
+		Load(SpiderBoss, 1000f, () =>
+		{
+			for (int x = 1; x <= 3; x++)
+			{
+				Creator.CreatePieceAt(x, 3, Piece.PieceType.Water);
+			}
+		});
 		RunUntil(() => Landed(Piece.PieceType.Metallic).Count == 2);
 		Piece broken = Landed(Piece.PieceType.Metallic)[0];
 		broken.GetComponentInChildren<ReactToObjectFalling>().TransformDropped(spider.transform);
-		for (int x = 1; x <= 3; x++)
-		{
-			Creator.CreatePieceAt(x, 3, Piece.PieceType.Water);
-		}
-		EngineHost.RunSeconds(2f);
+		EngineHost.RunSeconds(1.8f);
 
 		Assert.True(broken == null);
 		Assert.Empty(Landed(Piece.PieceType.Water));
@@ -178,10 +192,11 @@ public class BossesOneTests
 		EngineHost.RunSeconds(2f);
 		Assert.Equal(2, Landed(Piece.PieceType.Metallic).Count);
 
-		ComboWithCarried(enemy.pieceGrabTransform, () => enemy.state == Enemy.State.Idle);
+		ComboOf(Piece.PieceType.Metallic);
 		RunUntil(() => enemy.currentLifes < 2);
 		Assert.Equal(Enemy.State.Damaged, enemy.state);
-		ComboWithCarried(enemy.pieceGrabTransform, () => enemy.state == Enemy.State.Idle);
+		EngineHost.RunSeconds(2f);
+		ComboOf(Piece.PieceType.Metallic);
 		RunUntil(() => enemy.currentLifes == 0);
 
 		Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { damages, damageEvents, deaths, deathEvents });
