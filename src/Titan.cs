@@ -479,7 +479,7 @@ public class Titan : MonoBehaviour
             return;
         }
 
-        if (comboInfo.comboType != Piece.ComboResult.Type)
+        if (comboInfo.comboType != Piece.ComboResult.Type || comboInfo.pieceType != typeForCombo)
         {
             return;
         }

@@ -207,16 +207,12 @@ public class TitanPiece : Piece
             {
                 Quaternion rot = Quaternion.LookRotation(titan.vulnerableSpot.position - rotationTransform.position);
                 // Angle against the vertical axle (Y)
-                rotationToReach = rot.eulerAngles.y;
+                rotationToReach = rot.eulerAngles.y - rotationTransform.eulerAngles.y;
 
                 if (Mathf.Abs(rotationToReach) > 180)
                 {
-                    float ratio = rotationToReach / 180f;
-                    int ratioTransformed = Mathf.CeilToInt(ratio);
-                    rotationToReach = (ratioTransformed - ratio) * 180;
+                    rotationToReach -= rotationToReach > 0 ? 360 : -360;
                 }
-
-                rotationToReach -= rotationTransform.eulerAngles.y;
 
             }
 
@@ -244,7 +240,7 @@ public class TitanPiece : Piece
 			// If attacking the boss, stay on Shooting until the shot time has passed
 			nextState = (secondsInState > secondsToShotTitan);
 		} else {
-			nextState = (secondsInState > secondsBetweenLasers);
+			nextState = (secondsInState > secondsShootingLaser);
 		}
 
         if (nextState)

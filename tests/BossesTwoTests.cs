@@ -1,0 +1,180 @@
+using System;
+using Rewired;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Object = UnityEngine.Object;
+
+public class BossesTwoTests
+{
+	readonly ITestOutputHelper output;
+	public BossesTwoTests(ITestOutputHelper o)
+	{
+		output = o;
+		EngineHost.Reset();
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	static bool RunUntil(Func<bool> done, float seconds)
+	{
+		for (int i = 0; i < seconds * 60; i++)
+		{
+			if (done()) return true;
+			EngineHost.RunFrames(1);
+		}
+		return done();
+	}
+
+	static PiecesPanel Panel { get { return Object.FindObjectOfType<PiecesPanel>(); } }
+	static PieceCreator Creator { get { return Object.FindObjectOfType<PieceCreator>(); } }
+
+	static GameObject PiecePrefab<T>(string name) where T : Piece
+	{
+		GameObject piece = EngineHost.CreatePrefab(name);
+		piece.layer = LevelScene.PieceLayer;
+		Transform pieceParent = Child(piece, "PieceParent").transform;
+		Transform itemParent = Child(piece, "ItemParent").transform;
+		Child(piece, "Reaction").AddComponent<ReactToObjectFalling>();
+		GameObject head = Child(piece, "Head");
+		GameObject laser = Child(head, "Laser");
+		Animator model = Child(piece, "Model").AddComponent<Animator>();
+		BoxCollider box = piece.AddComponent<BoxCollider>();
+		box.center = new Vector3(0, 0.5f, 0);
+		box.size = new Vector3(0.9f, 0.9f, 0.9f);
+		MoveController move = piece.AddComponent<MoveController>();
+		move.canBeWalkedOver = true;
+		T script = piece.AddComponent<T>();
+		script.pieceParent = pieceParent;
+		script.itemParent = itemParent;
+		ObjectDropper dropper = piece.AddComponent<ObjectDropper>();
+		dropper.tilesLayerMask = 1 << LevelScene.TileLayer;
+		dropper.shakeOnLanding = 0;
+		if (script is TitanPiece titanPiece)
+		{
+			titanPiece.rotationTransform = head.transform;
+			titanPiece.laserAnimator = head.AddComponent<Animator>();
+			titanPiece.pieceAnimator = model;
+			BoxCollider ray = laser.AddComponent<BoxCollider>();
+			ray.isTrigger = true;
+			ray.size = new Vector3(20, 1, 20);
+			titanPiece.laser = laser.AddComponent<TitanLaser>();
+			laser.SetActive(false);
+		}
+		return piece;
+	}
+
+	GameObject titanPrefab;
+
+	Titan LoadTitanScene(int lifes)
+	{
+		Titan titan = null;
+		titanPrefab = PiecePrefab<TitanPiece>("TitanPiece");
+		TitanPiece prefab = titanPrefab.GetComponent<TitanPiece>();
+		prefab.secondsBetweenLasers = 2;
+		prefab.secondsRotating = prefab.secondsShootingLaser = 1;
+		prefab.pieceAnimator.gameObject.AddComponent<TitanPieceNotifier>().titanPiece = prefab;
+		LevelScene.Register(root =>
+		{
+			PieceCreator creator = root.GetComponentsInChildren<PieceCreator>(true)[0];
+			creator.startingPieces = 0;
+			creator.timeBetweenBlocks = 1000;
+			GameSetupManager.instance.playerPrefab.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1, 0.8f);
+			GameObject go = Child(root, "Titan");
+			Child(go, "Body").AddComponent<Animator>();
+			titan = go.AddComponent<Titan>();
+			titan.panel = creator.panel;
+			titan.kingAnimator = Child(go, "King").AddComponent<Animator>();
+			titan.shakeAttackAnimator = Child(go, "Shake").AddComponent<Animator>();
+			titan.smokeAttackAnimator = Child(go, "Smoke").AddComponent<Animator>();
+			titan.vulnerableSpot = Child(go, "Spot").transform;
+			titan.vulnerableSpot.position = new Vector3(-30, 0, 0);
+			titan.damageable = go.AddComponent<EnemyDamageable>();
+			titan.damageable.lifes = lifes;
+			titan.secondsIdle = 1;
+		});
+		Application.LoadLevel(LevelScene.Name);
+		EngineHost.RunFrames(1);
+		return titan;
+	}
+
+	TitanPiece[] Titans(int y, params Piece.PieceItem[] items)
+	{
+		return Array.ConvertAll(items, item => (TitanPiece)Creator.CreatePieceAt(2 + Array.IndexOf(items, item), y, Piece.PieceType.Titan, item, titanPrefab));
+	}
+
+	static float Turn(float from, float to) { return ((to - from) % 360 + 540) % 360 - 180; }
+
+	static void Each(TitanPiece[] pieces, Action<TitanPiece> act) { Array.ForEach(pieces, act); }
+
+	[Fact]
+	public void TitanAttacksInTurnItsPiecesShootThePlayerAndAComboKillsIt()
+	{
+		Titan titan = LoadTitanScene(1);
+		Animator body = titan.GetComponentInChildren<Animator>();
+		Assert.True(RunUntil(() => titan.state == Titan.State.Attacking, 3));
+		Assert.True(body.GetBool(Titan.hashed_TR_Shake) && titan.kingAnimator.GetBool(Titan.hashed_TR_Shake));
+		Assert.Contains(body.GetFloat(Titan.hashed_BT_Position), new[] { 0f, 0.25f, 0.5f, 0.75f, 1f });
+		titan.OnAnimationEnded();
+		Assert.True(RunUntil(() => titan.currentAttack == Titan.TitanAttacks.Smoke, 3));
+		Assert.True(body.GetBool(Titan.hashed_TR_Smoke) && titan.state == Titan.State.Positioning);
+
+		PlayerMoveController player = Object.FindObjectOfType<PlayerMoveController>();
+		PieceTile corner = player.tile;
+		TitanPiece shooter = Titans(2, Piece.PieceItem.Saw)[0];
+		Assert.True(RunUntil(() => shooter.state == TitanPiece.State.Rising, 5));
+		Assert.True(shooter.pieceAnimator.GetBool(TitanPiece.hashed_B_Risen) && shooter.laserAnimator.GetBool(TitanPiece.hashed_B_Charge));
+		float yaw = shooter.rotationTransform.eulerAngles.y;
+		shooter.OnAnimationEnded();
+		Assert.True(RunUntil(() => shooter.state == TitanPiece.State.Shooting, 2));
+		Assert.InRange(Turn(yaw + 90, shooter.rotationTransform.eulerAngles.y), -3f, 3f);
+		shooter.laser.gameObject.SetActive(shooter.laserAnimator.GetBool(TitanPiece.hashed_B_Attack));
+		EngineHost.RunFrames(3);
+		Assert.NotEqual(corner, player.tile);
+		Assert.Contains(player.tile, Panel.GetCorners());
+		Assert.True(RunUntil(() => shooter.state == TitanPiece.State.Lowering, 1.2f));
+
+		bool dead = false;
+		titan.damageable.deathListeners += (d, lost) => dead = true;
+		TitanPiece[] combo = Titans(4, Piece.PieceItem.Shovel, Piece.PieceItem.PickAxe, Piece.PieceItem.Mallet);
+		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Rising, 3));
+		Each(combo, p => p.OnAnimationEnded());
+		Assert.True(RunUntil(() => titan.state == Titan.State.Damaged, 2));
+		Assert.True(dead && titan.damageable.isDead && body.GetBool(Titan.hashed_TR_Damaged));
+		Each(combo, p => Assert.InRange(Turn(Quaternion.LookRotation(titan.vulnerableSpot.position - p.transform.position).eulerAngles.y, p.rotationTransform.eulerAngles.y), -5f, 5f));
+		Assert.True(RunUntil(() => combo[2].state == TitanPiece.State.Overheat, 1));
+		Assert.True(combo[0].pieceAnimator.GetBool(Piece.hashed_TR_Combo));
+		Each(combo, p => p.pieceAnimator.GetComponent<TitanPieceNotifier>().EndOverheat());
+		EngineHost.RunFrames(2);
+		Each(combo, p => Assert.True(p == null));
+	}
+
+	[Fact]
+	public void TitanLosesALifeForAComboWhateverComboCameBetweenButNoneWhileDamaged()
+	{
+		Titan titan = LoadTitanScene(3);
+		TitanPiece[] combo = Titans(4, Piece.PieceItem.Shovel, Piece.PieceItem.PickAxe, Piece.PieceItem.Mallet);
+		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Rising, 3));
+		for (int x = 2; x < 5; x++)
+		{
+			Creator.CreatePieceAt(x, 2, Piece.PieceType.Water, (Piece.PieceItem)x);
+		}
+		EngineHost.RunSeconds(2);
+		Assert.Null(Panel.PieceAt(3, 2));
+		Each(combo, p => p.OnAnimationEnded());
+		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Overheat, 3));
+		Assert.Equal(2, titan.damageable.currentLifes);
+
+		combo = Titans(5, Piece.PieceItem.Shovel, Piece.PieceItem.PickAxe, Piece.PieceItem.Mallet);
+		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Rising, 3));
+		Each(combo, p => p.OnAnimationEnded());
+		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Overheat, 3));
+		Assert.Equal(Titan.State.Damaged, titan.state);
+		Assert.Equal(2, titan.damageable.currentLifes);
+	}
+}
