@@ -332,11 +332,6 @@ public class Twin : MonoBehaviour
         {
             if (fireballsToWaitFor < 1)
             {
-                if (tileToShootFireballs == null)
-                {
-                    return;
-                }
-
                 PieceTile [] freeTiles = panel.GetFreeCorners();
                 if (freeTiles.Length == 0)
                 {

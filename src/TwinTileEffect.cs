@@ -100,7 +100,7 @@ public class TwinTileEffect : MonoBehaviour {
 			return;
 		}
 
-		intensity = fadeSeconds / (Time.time - fadeStartTime);
+		intensity = Mathf.Min(intensity, 1f - (Time.time - fadeStartTime) / fadeSeconds);
 	}
 
 	protected void OnEffectChanged(LightEffect effect) {

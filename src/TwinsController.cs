@@ -183,7 +183,7 @@ public class TwinsController : MonoBehaviour {
 							break;
 						}
 					}
-					if (!valid && pieces.Count - i < numberOfPiecesPerCombo) {
+					if (!valid && pieces.Count - i <= numberOfPiecesPerCombo) {
 						return;
 					}
 				}

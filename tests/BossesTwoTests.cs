@@ -31,6 +31,14 @@ public class BossesTwoTests
 		return done();
 	}
 
+	static void Walk(int axis, float value)
+	{
+		InputHost.SetAxis(0, axis, value);
+		EngineHost.RunSeconds(0.2f);
+		InputHost.SetAxis(0, axis, 0);
+		EngineHost.RunSeconds(0.2f);
+	}
+
 	static PiecesPanel Panel { get { return Object.FindObjectOfType<PiecesPanel>(); } }
 	static PieceCreator Creator { get { return Object.FindObjectOfType<PieceCreator>(); } }
 
@@ -176,5 +184,131 @@ public class BossesTwoTests
 		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Overheat, 3));
 		Assert.Equal(Titan.State.Damaged, titan.state);
 		Assert.Equal(2, titan.damageable.currentLifes);
+	}
+
+	GameObject magicPrefab;
+	Light sun;
+
+	TwinsController LoadTwinsScene(int lifes)
+	{
+		TwinsController twins = null;
+		magicPrefab = PiecePrefab<MagicPiece>("Magic");
+		MagicPiece magic = magicPrefab.GetComponent<MagicPiece>();
+		magic.magicAnimator = magic.pieceTypeAnimator = magicPrefab.GetComponentsInChildren<Animator>(true)[0];
+		GameObject glow = EngineHost.CreatePrefab("TileGlow");
+		GameObject glowLight = Child(glow, "Light");
+		ParticleSystem sparks = Child(glow, "Sparks").AddComponent<ParticleSystem>();
+		sparks.startLifetime = 1;
+		glow.AddComponent<TwinTileEffect>().light = glowLight.AddComponent<Light>();
+		GameObject ball = EngineHost.CreatePrefab("Fireball");
+		TwinFireball fireball = ball.AddComponent<TwinFireball>();
+		fireball.moveController = ball.AddComponent<MoveController>();
+		fireball.lookAt = ball.AddComponent<LookAtPosition>();
+		LevelScene.Register(root =>
+		{
+			PieceCreator creator = root.GetComponentsInChildren<PieceCreator>(true)[0];
+			creator.startingPieces = 0;
+			creator.timeBetweenBlocks = 1000;
+			root.GetComponentsInChildren<LevelManager>(true)[0].startOnInitialize = false;
+			GameObject go = Child(root, "Twins");
+			LightEffect darken = go.AddComponent<LightEffect>();
+			darken.lightsToChange = new[] { sun = Child(root, "Sun").AddComponent<Light>() };
+			LightEffectAnimator magic = go.AddComponent<LightEffectAnimator>();
+			magic.duration = 1;
+			twins = go.AddComponent<TwinsController>();
+			twins.panel = creator.panel;
+			twins.specialPieceType = Piece.PieceType.Magic;
+			twins.tileEffectPrefab = glow;
+			twins.darkenEffect = darken;
+			twins.secondsBetweenMagic = 4;
+			twins.damageable = go.AddComponent<EnemyDamageable>();
+			twins.damageable.lifes = lifes;
+			twins.twinA = Twin(go, "A", magic, ball);
+			twins.twinB = Twin(go, "B", magic, ball);
+		});
+		Application.LoadLevel(LevelScene.Name);
+		EngineHost.RunFrames(1);
+		return twins;
+	}
+
+	static Twin Twin(GameObject parent, string name, LightEffectAnimator magic, GameObject ball)
+	{
+		GameObject go = Child(parent, name);
+		Twin twin = go.AddComponent<Twin>();
+		twin.animator = go.AddComponent<Animator>();
+		twin.panel = magic.GetComponent<TwinsController>().panel;
+		twin.magicEffect = magic;
+		twin.fireballPrefab = ball;
+		return twin;
+	}
+
+	static PieceTile[] Marks()
+	{
+		PieceTile[] tiles = Array.ConvertAll(Object.FindObjectsOfType<TwinTileEffect>(), e => Panel.GetTileAt(e.transform.position));
+		Array.Sort(tiles, (a, b) => (a.x * 10 + a.y).CompareTo(b.x * 10 + b.y));
+		return tiles;
+	}
+
+	MagicPiece Magic(int x, int y, Piece.PieceItem item)
+	{
+		return (MagicPiece)Creator.CreatePieceAt(x, y, Piece.PieceType.Magic, item, magicPrefab);
+	}
+
+	[Fact]
+	public void TwinsMarkTilesCastMagicThrowFireballsAndLoseALifeToAComboOnTheMarks()
+	{
+		TwinsController twins = LoadTwinsScene(2);
+		PlayerMoveController player = Object.FindObjectOfType<PlayerMoveController>();
+		Walk(InputMappings.Horizontal, -1);
+		Walk(InputMappings.Vertical, 1);
+		Walk(InputMappings.Vertical, 1);
+		LevelManager.instance.StartLevel();
+		PieceTile[] marks = Marks();
+		int dx = marks[1].x - marks[0].x, dy = marks[1].y - marks[0].y;
+		Assert.Equal(3, marks.Length);
+		Assert.True(Math.Abs(dx) + Math.Abs(dy) == 1 && marks[2].x - marks[1].x == dx && marks[2].y - marks[1].y == dy);
+		MagicPiece first = Magic(marks[0].x, marks[0].y, Piece.PieceItem.Shovel);
+		Magic(marks[1].x, marks[1].y, Piece.PieceItem.PickAxe);
+		Magic(marks[2].x, marks[2].y, Piece.PieceItem.Mallet);
+		TwinTileEffect glow = Object.FindObjectOfType<TwinTileEffect>();
+		Assert.True(RunUntil(() => twins.damageable.currentLifes == 1, 2));
+		Assert.True(first.magicAnimator.GetBool(MagicPiece.hashed_B_Active));
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal(6, Object.FindObjectsOfType<TwinTileEffect>().Length);
+		Assert.True(glow.light.intensity <= 0.01f);
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(glow == null);
+		Assert.NotEqual(marks, Marks());
+
+		Assert.True(RunUntil(() => twins.twinA.state == global::Twin.State.Magic || twins.twinB.state == global::Twin.State.Magic, 3));
+		Twin caster = twins.twinA.state == global::Twin.State.Magic ? twins.twinA : twins.twinB, helper = caster == twins.twinA ? twins.twinB : twins.twinA;
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(caster.animator.GetBool(global::Twin.hashed_B_Magic) && helper.animator.GetBool(global::Twin.hashed_B_Support));
+		glow = Object.FindObjectOfType<TwinTileEffect>();
+		Assert.True(sun.intensity < 0.5f && RenderSettings.ambientLight.r < 0.1f && glow.light.intensity > 0.5f);
+		Assert.True(RunUntil(() => caster.state != global::Twin.State.Magic, 1));
+		Assert.True(sun.intensity == 1 && helper.state != global::Twin.State.Support && glow.light.intensity < 0.01f);
+
+		InputHost.SetAxis(0, InputMappings.Horizontal, 1);
+		EngineHost.RunSeconds(0.2f);
+		InputHost.SetAxis(0, InputMappings.Horizontal, 0);
+		Assert.True(player.tile.isPeripheralTile && caster.state == global::Twin.State.ThrowingBall);
+		Assert.Equal(2, Object.FindObjectsOfType<TwinFireball>().Length);
+		Assert.True(RunUntil(() => Array.IndexOf(Panel.GetCorners(), player.tile) >= 0, 2));
+	}
+
+	[Fact]
+	public void TwinsLoseNoLifeToACombofThreeWithOnePieceOffTheMarks()
+	{
+		TwinsController twins = LoadTwinsScene(2);
+		LevelManager.instance.StartLevel();
+		PieceTile[] marks = Marks();
+		int dx = marks[1].x - marks[0].x, dy = marks[1].y - marks[0].y;
+		Magic(marks[0].x - dx, marks[0].y - dy, Piece.PieceItem.Saw);
+		Magic(marks[1].x, marks[1].y, Piece.PieceItem.PickAxe);
+		MagicPiece middle = Magic(marks[0].x, marks[0].y, Piece.PieceItem.Shovel);
+		EngineHost.RunSeconds(2);
+		Assert.True(middle.performingCombo);
+		Assert.Equal(2, twins.damageable.currentLifes);
 	}
 }
