@@ -213,10 +213,10 @@ public class GyrocopterStart : MonoBehaviour
 	protected IEnumerator ModifyTimeScale()
 	{
 		float time = 0;
-		while (time < 1)
+		while (time < timeScaleChangeDuration)
 		{
 			time += Time.deltaTime;
-			Time.timeScale = timeScaleCurve.Evaluate(time/fovChangeDuration);
+			Time.timeScale = timeScaleCurve.Evaluate(time/timeScaleChangeDuration);
 			yield return null;
 		}
 	}

@@ -311,4 +311,140 @@ public class BossesTwoTests
 		Assert.True(middle.performingCombo);
 		Assert.Equal(2, twins.damageable.currentLifes);
 	}
+
+	static AnimationCurve Line(float from, float to) { return new AnimationCurve(new Keyframe(0, from, to - from, to - from), new Keyframe(1, to, to - from, to - from)); }
+
+	static Camera Cam(GameObject root, string name)
+	{
+		GameObject go = Child(root, name);
+		go.SetActive(false);
+		return go.AddComponent<Camera>();
+	}
+
+	Gyrocopter gyro;
+	GameObject screen;
+
+	// The gyrocopter level: the level scene with the gyrocopter, its seek algorithm, a UI stack and the intro or the end.
+	T LoadGyroScene<T>(int lifes) where T : MonoBehaviour
+	{
+		T script = null;
+		screen = EngineHost.CreatePrefab("Screen");
+		LevelScene.Register(root =>
+		{
+			PieceCreator creator = root.GetComponentsInChildren<PieceCreator>(true)[0];
+			creator.startingPieces = 0;
+			creator.timeBetweenBlocks = 3;
+			Child(root, "UI").AddComponent<UIStack>();
+			GameObject go = Child(root, "Gyrocopter");
+			go.transform.position = new Vector3(0, 5, 5);
+			gyro = go.AddComponent<Gyrocopter>();
+			gyro.panel = creator.panel;
+			gyro.agent = go.AddComponent<SteeringAgent>();
+			gyro.agent.faceMovementDirection = false;
+			gyro.agent.useY = true;
+			gyro.damageable = go.AddComponent<EnemyDamageable>();
+			gyro.damageable.lifes = lifes;
+			go.AddComponent<LookAtMovementDirection>();
+			go.AddComponent<LookAtPosition>();
+			SteeringSeek seek = Child(root, "Seek").AddComponent<SteeringSeek>();
+			seek.radius = 0.5f;
+			script = Child(root, "Sequence").AddComponent<T>();
+			if (script is GyrocopterStart intro)
+			{
+				LevelManager levels = root.GetComponentsInChildren<LevelManager>(true)[0];
+				levels.startOnInitialize = false;
+				intro.gameObject.AddComponent<Animation>();
+				intro.gyrocopterSteeringAlgorithm = seek;
+				intro.movementSpeed = 20;
+				intro.positionsToMoveGyrocopterTo = new[] { new Vector3(-20, 5, 0), new Vector3(-10, 5, 0), new Vector3(0, 5, 0), new Vector3(10, 5, 0) };
+				intro.finalPosition = new Vector3(10, 5, 20);
+				intro.focusCamera = Cam(root, "Focus");
+				intro.fovCurve = Line(0, 1);
+				intro.followCameraParent = Child(root, "Follow");
+				intro.followCamera = Cam(intro.followCameraParent, "FollowCamera");
+				intro.michaelBayCamera = Cam(root, "Bay");
+				intro.michaelBayCamera.transform.position = new Vector3(10, 0, -10);
+				intro.timeScaleCurve = Line(0.2f, 1);
+				intro.timeScaleChangeDuration = 2;
+				intro.flare = go.AddComponent<LensFlare>();
+				intro.brightnessIncrement = 1;
+				intro.skipIntroUIPrefab = screen;
+				intro.endEvents.AddListener(levels.StartLevel);
+			}
+			else if (script is GyrocopterEnd end)
+			{
+				end.gyrocopterSteeringAlgorithm = seek;
+				end.cameraToSwitchTo = Cam(root, "EndCamera");
+				end.positionsToMoveGyrocopterTo = new[] { new Vector3(0, 5, 10), new Vector3(5, 5, 10) };
+				end.finalPosition = new Vector3(5, 0, 15);
+				end.explosionPrefab = EngineHost.CreatePrefab("Explosion");
+				end.skipUIToActivate = Child(root, "SkipUI");
+				end.skipUIToActivate.SetActive(false);
+			}
+		});
+		Application.LoadLevel(LevelScene.Name);
+		EngineHost.RunFrames(1);
+		return script;
+	}
+
+	[Fact]
+	public void GyrocopterIntroCutsCamerasFliesItsWaypointsInSlowMotionAndStartsTheLevel()
+	{
+		GyrocopterStart intro = LoadGyroScene<GyrocopterStart>(3);
+		Camera main = Array.Find(intro.transform.parent.GetComponentsInChildren<Camera>(true), c => c.name == "Main Camera");
+		Assert.True(!main.gameObject.activeSelf && intro.focusCamera.gameObject.activeSelf && UIStack.instance.currentUI != null);
+		Assert.Equal(new Vector3(-20, 5, 0), gyro.transform.position);
+		intro.Step();
+		EngineHost.RunSeconds(1.5f);
+		Assert.True(Vector3.Distance(gyro.transform.position, new Vector3(-10, 5, 0)) < 0.6f);
+		Assert.True(!gyro.GetComponent<LookAtMovementDirection>().enabled && Math.Abs(Turn(90, gyro.transform.eulerAngles.y)) < 1);
+		intro.Step();
+		EngineHost.RunSeconds(1.1f);
+		Assert.True(Math.Abs(intro.focusCamera.fieldOfView - 10) < 0.01f && intro.focusCamera.GetComponent<LookAtTarget>().target == gyro.transform);
+		intro.Step();
+		EngineHost.RunFrames(1);
+		Assert.True(intro.focusCamera == null && intro.followCamera.gameObject.activeInHierarchy && intro.followCameraParent.transform.parent == gyro.transform);
+		Assert.True(RunUntil(() => gyro.transform.position.x > 9.5f, 3));
+		intro.Step();
+		Assert.True(RunUntil(() => Time.timeScale < 1, 2));
+		Assert.True(intro.michaelBayCamera.gameObject.activeSelf && intro.followCamera == null);
+		float slow = Time.time;
+		Assert.True(RunUntil(() => Time.timeScale > 0.99f, 5));
+		Assert.InRange(Time.time - slow, 1.9f, 2.1f);
+		Assert.True(RunUntil(() => LevelManager.instance.hasStarted, 6));
+		Assert.True(intro.flare.brightness > 50 && UIStack.instance.currentUI == null && Time.timeScale == 1);
+	}
+
+	[Fact]
+	public void FireworksKillTheGyrocopterWhichSpinsAwayExplodesAndEndsTheLevelWon()
+	{
+		GyrocopterEnd end = LoadGyroScene<GyrocopterEnd>(3);
+		gyro.agent.Play();
+		GameObject prefab = PiecePrefab<FireworksPiece>("Fireworks");
+		prefab.GetComponent<FireworksPiece>().fireworkPrefab = EngineHost.CreatePrefab("Firework");
+		prefab.GetComponent<FireworksPiece>().fireworkPrefab.AddComponent<Firework>();
+		UIStack.instance.PushUI(screen);
+		Camera main = Camera.main;
+		bool? won = null;
+		LevelManager.instance.gameResultListeners += victory => won = victory;
+		for (int x = 2; x < 5; x++)
+		{
+			Creator.CreatePieceAt(x, 2, Piece.PieceType.Fireworks, (Piece.PieceItem)x, prefab);
+		}
+		Assert.True(RunUntil(() => gyro.damageable.isDead, 3));
+		Assert.True(end.cameraToSwitchTo.gameObject.activeSelf && !main.gameObject.activeSelf && end.skipUIToActivate.activeSelf);
+		Assert.Null(UIStack.instance.currentUI);
+		Assert.True(RunUntil(() => gyro.GetComponent<LookAtMovementDirection>() == null, 1));
+		Quaternion spin = gyro.transform.rotation;
+		EngineHost.RunSeconds(1);
+		Assert.NotEqual(spin, gyro.transform.rotation);
+		Assert.True(RunUntil(() => !gyro.gameObject.activeSelf, 10));
+		GameObject boom = Array.Find(Object.FindObjectsOfType<GameObject>(), g => g.name == "Explosion(Clone)");
+		Assert.True(Vector3.Distance(boom.transform.position, end.finalPosition) < 1);
+		Assert.Null(Object.FindObjectOfType<Piece>());
+		EngineHost.RunSeconds(4.9f);
+		Assert.Null(won);
+		EngineHost.RunSeconds(0.2f);
+		Assert.True(won);
+	}
 }
