@@ -76,7 +76,8 @@ namespace UnityEngine
 			{
 				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			}
-			Component c = (Component)Activator.CreateInstance(type, true);
+			Component c = (Component)Create(type);
+			if (c is Behaviour b) b.on = true;
 			Object.Fill(c);
 			Attach(c);
 			if (activeInHierarchy) c.Wake();

@@ -136,7 +136,7 @@ namespace UnityEngine
 			return d;
 		}
 
-		static object Create(Type t)
+		internal static object Create(Type t)
 		{
 			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
