@@ -89,8 +89,7 @@ class AIAstar : MonoBehaviour {
 					
 					//we replace the old obsolete node with the neighbour
 					node.costFromStart = current.costFromStart;
-					current = node; //go back to check the node
-					estimatedTotalCost = neighbour.estimatedTotalCost - costFromStart;
+					estimatedTotalCost = costFromStart + heuristic(neighbour, end);
 				} else if(Open.Contains(neighbour)) {
 					//there is a node in the open list that is the same as the neighbour!
 					bool isCloserThanNeighbour = false;
@@ -113,7 +112,8 @@ class AIAstar : MonoBehaviour {
 					}
 					
 					//we update the cost to reach the node
-					estimatedTotalCost = neighbour.estimatedTotalCost - costFromStart;
+					estimatedTotalCost = costFromStart + heuristic(neighbour, end);
+					Open.Remove(neighbour);
 				} else {
 					//add to the Open list
 					estimatedTotalCost = costFromStart + heuristic(neighbour, end);
@@ -165,14 +165,12 @@ class AIAstar : MonoBehaviour {
 				}
 				
 				path.Insert(0, current.position);
-				// Steps back through the a end of each recorded connection, so the walk reaches
-				// start only if a is the node each connection was reached from.
-				current = current.previousNodeConnection.a; // go to the previous node
+				current = current.GetNodeFromConnection(current.previousNodeConnection); // go to the previous node
 			}
 			
 			// Example: for final path [N1, N2, N3] with the link into N2 disabled, the stored
 			// count is 1 and this gives 3 - 1 = 2.
-			firstInvalidNode = path.Count - firstInvalidNode;
+			firstInvalidNode = firstInvalidNode < 0 ? -1 : path.Count - firstInvalidNode;
 		}
 		
 		return path;

@@ -90,8 +90,6 @@ public class Graph : MonoBehaviour {
             fixedPath.Add(path[i]);
         }
 
-        fixedPath.Add(finalPosition);
-
         return fixedPath;
     }
 }

@@ -76,7 +76,7 @@ public class SteeringAgent : MonoBehaviour {
 			}
 			
 			//apply velocity
-			transform.Translate(velocity * time);
+			transform.Translate(velocity * time, Space.World);
 			
 			//orientation
 			if(faceMovementDirection) {

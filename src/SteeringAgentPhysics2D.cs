@@ -1,6 +1,6 @@
 /*
  * Pushes a Rigidbody2D with AddForce instead of translating, running its loop after each physics
- * step. Setting isStopped starts or stops that loop directly.
+ * step. Setting isStopped stops that loop; Play starts a single one.
  */
 using UnityEngine;
 using System.Collections;
@@ -13,10 +13,7 @@ public class SteeringAgentPhysics2D : SteeringAgent {
 		protected set {
 			// Unlike the base setter, this one acts even when the value does not change.
 			mIsStopped = value;
-			if(!mIsStopped)
-				StartCoroutine(Move());
-			else
-				StopAllCoroutines();
+			StopAllCoroutines();
 		}
 	}
 	
