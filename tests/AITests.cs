@@ -104,7 +104,7 @@ public class AITests
 	[Fact]
 	public void AStarTakesTheCheapestRouteCrossingLinksEitherWay()
 	{
-		Build("S:0,0 P:5,0 C:5,3 X:9,0 Y:5,-6 E:10,0", "SP CS SY PX XC EX YE");
+		Build("S:0,0 P:5,0 C:5,3 X:9,0 Y:5,-6 Z:0,10 E:10,0", "SP CS SY SZ PX XC EX YE");
 		link["PX"].enabled = false;
 		List<Vector3> path = Path(n["S"], n["E"], out int disabled, out int invalid);
 		Assert.Equal("C X E", Names(path));
