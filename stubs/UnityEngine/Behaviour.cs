@@ -18,6 +18,5 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return on && gameObject.activeInHierarchy; } }
 	}
 }
