@@ -2,15 +2,12 @@ using System;
 using Rewired;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 
 public class BossesTwoTests
 {
-	readonly ITestOutputHelper output;
-	public BossesTwoTests(ITestOutputHelper o)
+	public BossesTwoTests()
 	{
-		output = o;
 		EngineHost.Reset();
 	}
 
@@ -118,8 +115,6 @@ public class BossesTwoTests
 
 	static float Turn(float from, float to) { return ((to - from) % 360 + 540) % 360 - 180; }
 
-	static void Each(TitanPiece[] pieces, Action<TitanPiece> act) { Array.ForEach(pieces, act); }
-
 	[Fact]
 	public void TitanAttacksInTurnItsPiecesShootThePlayerAndAComboKillsIt()
 	{
@@ -151,15 +146,15 @@ public class BossesTwoTests
 		titan.damageable.deathListeners += (d, lost) => dead = true;
 		TitanPiece[] combo = Titans(4, Piece.PieceItem.Shovel, Piece.PieceItem.PickAxe, Piece.PieceItem.Mallet);
 		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Rising, 3));
-		Each(combo, p => p.OnAnimationEnded());
+		Array.ForEach(combo, p => p.OnAnimationEnded());
 		Assert.True(RunUntil(() => titan.state == Titan.State.Damaged, 2));
 		Assert.True(dead && titan.damageable.isDead && body.GetBool(Titan.hashed_TR_Damaged));
-		Each(combo, p => Assert.InRange(Turn(Quaternion.LookRotation(titan.vulnerableSpot.position - p.transform.position).eulerAngles.y, p.rotationTransform.eulerAngles.y), -5f, 5f));
+		Array.ForEach(combo, p => Assert.InRange(Turn(Quaternion.LookRotation(titan.vulnerableSpot.position - p.transform.position).eulerAngles.y, p.rotationTransform.eulerAngles.y), -5f, 5f));
 		Assert.True(RunUntil(() => combo[2].state == TitanPiece.State.Overheat, 1));
 		Assert.True(combo[0].pieceAnimator.GetBool(Piece.hashed_TR_Combo));
-		Each(combo, p => p.pieceAnimator.GetComponent<TitanPieceNotifier>().EndOverheat());
+		Array.ForEach(combo, p => p.pieceAnimator.GetComponent<TitanPieceNotifier>().EndOverheat());
 		EngineHost.RunFrames(2);
-		Each(combo, p => Assert.True(p == null));
+		Array.ForEach(combo, p => Assert.True(p == null));
 	}
 
 	[Fact]
@@ -174,13 +169,13 @@ public class BossesTwoTests
 		}
 		EngineHost.RunSeconds(2);
 		Assert.Null(Panel.PieceAt(3, 2));
-		Each(combo, p => p.OnAnimationEnded());
+		Array.ForEach(combo, p => p.OnAnimationEnded());
 		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Overheat, 3));
 		Assert.Equal(2, titan.damageable.currentLifes);
 
 		combo = Titans(5, Piece.PieceItem.Shovel, Piece.PieceItem.PickAxe, Piece.PieceItem.Mallet);
 		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Rising, 3));
-		Each(combo, p => p.OnAnimationEnded());
+		Array.ForEach(combo, p => p.OnAnimationEnded());
 		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Overheat, 3));
 		Assert.Equal(Titan.State.Damaged, titan.state);
 		Assert.Equal(2, titan.damageable.currentLifes);
@@ -324,7 +319,7 @@ public class BossesTwoTests
 	Gyrocopter gyro;
 	GameObject screen;
 
-	// The gyrocopter level: the level scene with the gyrocopter, its seek algorithm, a UI stack and the intro or the end.
+	// The level scene with the gyrocopter, its seek algorithm, a UI stack and the intro or the end.
 	T LoadGyroScene<T>(int lifes) where T : MonoBehaviour
 	{
 		T script = null;
@@ -413,6 +408,21 @@ public class BossesTwoTests
 		Assert.InRange(Time.time - slow, 1.9f, 2.1f);
 		Assert.True(RunUntil(() => LevelManager.instance.hasStarted, 6));
 		Assert.True(intro.flare.brightness > 50 && UIStack.instance.currentUI == null && Time.timeScale == 1);
+	}
+
+	[Fact]
+	public void ASecondKeyPressEndsTheGyrocopterIntro()
+	{
+		GyrocopterStart intro = LoadGyroScene<GyrocopterStart>(3);
+		intro.gameObject.AddComponent<SkipIntroOnButtonPressed>().startSequence = intro;
+		EngineHost.RunFrames(1);
+		MenuTests.Press(0, ActionKeys.Use);
+		Assert.False(LevelManager.instance.hasStarted);
+		MenuTests.Press(0, ActionKeys.Use);
+		Assert.True(LevelManager.instance.hasStarted);
+		intro.Step();
+		EngineHost.RunSeconds(1);
+		Assert.Equal(new Vector3(-20, 5, 0), gyro.transform.position);
 	}
 
 	[Fact]
