@@ -40,7 +40,12 @@ public static class LevelScene
 
 	public static GameObject PiecePrefab()
 	{
-		GameObject piece = EngineHost.CreatePrefab("Piece");
+		return PiecePrefab<Piece>("Piece");
+	}
+
+	public static GameObject PiecePrefab<T>(string name) where T : Piece
+	{
+		GameObject piece = EngineHost.CreatePrefab(name);
 		piece.layer = PieceLayer;
 		Transform pieceParent = Child(piece, "PieceParent").transform;
 		Transform itemParent = Child(piece, "ItemParent").transform;
@@ -51,7 +56,7 @@ public static class LevelScene
 		piece.AddComponent<AudioSource>();
 		MoveController move = piece.AddComponent<MoveController>();
 		move.canBeWalkedOver = true;
-		Piece script = piece.AddComponent<Piece>();
+		T script = piece.AddComponent<T>();
 		script.pieceParent = pieceParent;
 		script.itemParent = itemParent;
 		ObjectDropper dropper = piece.AddComponent<ObjectDropper>();

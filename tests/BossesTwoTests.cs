@@ -41,26 +41,11 @@ public class BossesTwoTests
 
 	static GameObject PiecePrefab<T>(string name) where T : Piece
 	{
-		GameObject piece = EngineHost.CreatePrefab(name);
-		piece.layer = LevelScene.PieceLayer;
-		Transform pieceParent = Child(piece, "PieceParent").transform;
-		Transform itemParent = Child(piece, "ItemParent").transform;
-		Child(piece, "Reaction").AddComponent<ReactToObjectFalling>();
+		GameObject piece = LevelScene.PiecePrefab<T>(name);
 		GameObject head = Child(piece, "Head");
 		GameObject laser = Child(head, "Laser");
 		Animator model = Child(piece, "Model").AddComponent<Animator>();
-		BoxCollider box = piece.AddComponent<BoxCollider>();
-		box.center = new Vector3(0, 0.5f, 0);
-		box.size = new Vector3(0.9f, 0.9f, 0.9f);
-		MoveController move = piece.AddComponent<MoveController>();
-		move.canBeWalkedOver = true;
-		T script = piece.AddComponent<T>();
-		script.pieceParent = pieceParent;
-		script.itemParent = itemParent;
-		ObjectDropper dropper = piece.AddComponent<ObjectDropper>();
-		dropper.tilesLayerMask = 1 << LevelScene.TileLayer;
-		dropper.shakeOnLanding = 0;
-		if (script is TitanPiece titanPiece)
+		if (piece.GetComponent<T>() is TitanPiece titanPiece)
 		{
 			titanPiece.rotationTransform = head.transform;
 			titanPiece.laserAnimator = head.AddComponent<Animator>();
