@@ -126,10 +126,6 @@ public class ScoreManager : MonoBehaviour
 
 	void Start()
 	{
-		if (LevelManager.instance != null)
-		{
-			LevelManager.instance.gameResultListeners += OnGameEnded;
-		}
 		foreach (PanelValidator validator in PanelValidator.GetPanelValidators())
 		{
 			validator.comboListeners += OnComboDone;
@@ -138,10 +134,6 @@ public class ScoreManager : MonoBehaviour
 
 	void OnDestroy()
 	{
-		if (LevelManager.instance != null)
-		{
-			LevelManager.instance.gameResultListeners -= OnGameEnded;
-		}
 		foreach (PanelValidator validator in PanelValidator.GetPanelValidators())
 		{
 			validator.comboListeners -= OnComboDone;
@@ -304,7 +296,7 @@ public class ScoreManager : MonoBehaviour
 
 	protected void OnGameEnded(bool victory)
 	{
-		StoreHighscore(currentScore);
+		StoreCurrentScore();
 
 		SaveData(null);
 	}

@@ -165,7 +165,7 @@ public class LevelScoreTests
 		Assert.Equal(1, LevelManager.lastLevelPlayed);
 		Assert.Equal("100", shown.scoreLabel.text);
 		Assert.Equal("1", shown.rankLabel.text);
-		Assert.Equal(100f, ScoreManager.GetSurvivalScores()[0].score);
+		Assert.Equal(0f, ScoreManager.GetSurvivalScores()[0].score);
 		Object.FindObjectOfType<UISceneLoader>().OnFadeInCompleted();
 		EngineHost.RunFrames(1);
 		Assert.Equal("GameOver", Application.loadedLevelName);

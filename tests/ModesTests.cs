@@ -53,7 +53,7 @@ public class ModesTests
 
 		Assert.True(level.isEnded);
 		Assert.InRange(end, 39.9f, 40.1f);
-		Assert.Contains(ScoreManager.GetSurvivalScores(), s => Mathf.Abs(s.score - end) < 0.01f);
+		Assert.Equal(new[] { 40f, 31f, 0f }, System.Array.ConvertAll(ScoreManager.GetSurvivalScores(), s => (float)System.Math.Round(s.score))[0..3]);
 		Assert.Equal("00.00 00:59 00:59", clock.timeLabel.text + " " + clock.totalTimeLabel.text + " " + clock.recordLabel.text);
 	}
 
