@@ -18,11 +18,11 @@ public class TileAutoMapper : MonoBehaviour
 
 		GameObject[] tiles = new GameObject[rows * height * cols];
 		int i = 0;
-		for (int row = 0; row < rows; row++)
+		for (int col = 0; col < cols; col++)
 		{
 			for (int level = 0; level < height; level++)
 			{
-				for (int col = 0; col < cols; col++)
+				for (int row = 0; row < rows; row++)
 				{
 					tiles[i++] = MakeTile(row, level, col, rows, cols, tileSize);
 				}

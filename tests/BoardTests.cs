@@ -93,6 +93,20 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void BoardWithoutABorderMapperLaysEachTileAtItsCoordinates()
+	{
+		PiecesPanel panel = Load(root => { PiecesPanel p = root.GetComponentsInChildren<PiecesPanel>(true)[0]; p.borderAutoMapper = null; p.rows = 3; p.columns = 4; });
+
+		for (int x = 0; x < 4; x++)
+		{
+			for (int y = 0; y < 3; y++)
+			{
+				Assert.Equal(new Vector3(x - 1.5f, 0, y - 1), panel.GetTileAt(x, y).transform.position);
+			}
+		}
+	}
+
+	[Fact]
 	public void QueriesFindControllersAndFreeTiles()
 	{
 		PiecesPanel panel = Load();
