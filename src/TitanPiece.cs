@@ -258,7 +258,7 @@ public class TitanPiece : Piece
             return;
         }
 
-        if (changedState && attackBoss)
+        if (changedState && attackBoss && titan != null)
         {
             titan.OnHitReceived(this);
         }

@@ -166,6 +166,29 @@ public class BossesTwoTests
 		Assert.Equal(2, titan.damageable.currentLifes);
 	}
 
+	[Fact]
+	public void AComboOfTitanPiecesOfAnotherTypeShootsWithoutHittingTheTitan()
+	{
+		Titan titan = LoadTitanScene(3);
+		Piece.PieceItem[] items = { Piece.PieceItem.Shovel, Piece.PieceItem.PickAxe, Piece.PieceItem.Mallet };
+		TitanPiece[] combo = Array.ConvertAll(items, item => (TitanPiece)Creator.CreatePieceAt(2 + Array.IndexOf(items, item), 4, Piece.PieceType.Water, item, titanPrefab));
+		Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Rising, 3));
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		System.IO.TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Array.ForEach(combo, p => p.OnAnimationEnded());
+			Assert.True(RunUntil(() => combo[0].state == TitanPiece.State.Overheat, 3));
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("Exception", output.ToString());
+		Assert.Equal(3, titan.damageable.currentLifes);
+	}
+
 	GameObject magicPrefab;
 	Light sun;
 
