@@ -1,9 +1,9 @@
 /*
  * Keeps the choices made in the menus (game mode, level, number of players and each player's
  * character) across scene loads, loads the chosen level, and puts the players on a board when
- * the board starts: each player gets the model of the character picked for it (or playerPrefab),
- * its playerID and the panel. In versus, player 1 goes on VersusRules.panelP1 and player 2 on
- * panelP2; in the other modes every player goes on the board.
+ * the board starts: each player is a copy of playerPrefab with the model of the character picked
+ * for it, its playerID and the panel. In versus, player 1 goes on VersusRules.panelP1 and player
+ * 2 on panelP2; in the other modes every player goes on the board.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -102,23 +102,24 @@ public class GameSetupManager : MonoBehaviour
 
 	protected void InstantiatePlayer(int playerID, PiecesPanel panel)
 	{
-		GameObject prefab = playerPrefab;
+		// Made inactive, so the chosen look is its model before the player's scripts wake and look for its Animator.
+		GameObject playerObject = GameObjectUtils.Instantiate(playerPrefab, false);
+		if (playerObject == null)
+		{
+			return;
+		}
+
 		CharacterAppearanceManager appearanceManager = CharacterAppearanceManager.instance;
 		if (appearanceManager != null)
 		{
 			CharacterAppearanceManager.CharacterAppearanceInfo appearance =
 				appearanceManager.CharacterAppearanceForType(CharacterInfoForPlayerID(playerID).type);
-			if (appearance != null && appearance.characterPrefab != null)
+			if (appearance != null)
 			{
-				prefab = appearance.characterPrefab;
+				GameObjectUtils.Instantiate(appearance.characterPrefab, true, playerObject.transform);
 			}
 		}
-
-		GameObject playerObject = GameObjectUtils.Instantiate(prefab);
-		if (playerObject == null)
-		{
-			return;
-		}
+		playerObject.SetActive(true);
 
 		// Set up before its Start, which places it on a free corner of its panel.
 		playerObject.transform.position = panel.transform.position;

@@ -339,6 +339,7 @@ public class MenuTests
 		Inputs();
 		UIStack stack = Stack();
 		GameSetupManager setup = Setup();
+		setup.playerPrefab = CreatePrefab("Player");
 		RegisterScene("Menu", null);
 		RegisterScene("Level1", () => Go(null, "Board", 5, 0).AddComponent<PiecesPanel>());
 		GameObject menu = CreatePrefab("Menu");
@@ -373,8 +374,8 @@ public class MenuTests
 		Assert.Equal("Press _USE_ to start!", Text(p2, 1));
 		Press(1, Ok);
 		Assert.Equal("Level1", Application.loadedLevelName);
-		Assert.True(Named("Fox(Clone)").position == new Vector3(5, 0, 0));
-		Assert.True(Named("Cat(Clone)").position == new Vector3(5, 0, 0));
+		Assert.True(Named("Fox(Clone)").position == new Vector3(5, 0, 0) && Named("Fox(Clone)").parent.name == "Player(Clone)");
+		Assert.True(Named("Cat(Clone)").position == new Vector3(5, 0, 0) && Named("Cat(Clone)").parent.name == "Player(Clone)");
 	}
 
 	[Fact]

@@ -13,12 +13,13 @@ public class PlayerInputTests
 	static PiecesPanel panel;
 	static PlayerMoveController player;
 
-	static void Load()
+	static void Load(System.Action<GameObject> extra = null)
 	{
 		LevelScene.Register(root =>
 		{
 			root.GetComponentsInChildren<PieceCreator>(true)[0].startingPieces = 0;
 			root.GetComponentsInChildren<PieceCreator>(true)[0].timeBetweenBlocks = 1000f;
+			extra?.Invoke(root);
 		});
 		Application.LoadLevel(LevelScene.Name);
 		EngineHost.RunFrames(2);
@@ -130,6 +131,22 @@ public class PlayerInputTests
 		Assert.Null(player.transform.parent);
 		Assert.Equal((3, 2), At(player));
 		Assert.Same(player, panel.ControllerAt(3, 2));
+	}
+
+	[Fact]
+	public void ThePlayerWalksWithTheChosenCharactersLookAsItsModel()
+	{
+		GameObject look = EngineHost.CreatePrefab("Fox");
+		Load(root =>
+		{
+			GameSetupManager.instance.playerPrefab.transform.GetChild(0).SetParent(look.transform, false);
+			CharacterAppearanceManager.instance.appearances = new[] { new CharacterAppearanceManager.CharacterAppearanceInfo { characterPrefab = look } };
+		});
+		Transform model = player.transform.GetChild(player.transform.childCount - 1);
+
+		Step(0, 1, 0.1f);
+		Assert.Equal("Fox(Clone)", model.name);
+		Assert.True(model.GetComponentInChildren<Animator>().GetBool(PlayerMoveController.hashedBool_Walking));
 	}
 
 	[Fact]
