@@ -30,7 +30,9 @@ public class ConditionBlockSmashed : ICondition
 		}
 		else
 		{
+			playerActionManager.powerUpChanged -= OnPlayerItemChanged;
 			playerActionManager.powerUpChanged += OnPlayerItemChanged;
+			PowerUp_Hammer.hitListeners -= OnHammerHit;
 			PowerUp_Hammer.hitListeners += OnHammerHit;
 		}
 		// The scene hammer gets disappearSeconds 0, the same value given to each respawned hammer.

@@ -318,11 +318,14 @@ public class ScriptingTests
 		smashed.hammerItemPrefab.AddComponent<PowerUp_Hammer>();
 		smashed.newHammerPosition = new Vector3(1, 0, 1);
 		smashed.failureText = "TRY AGAIN";
+		var onSmashed = root.AddComponent<ActionTriggererOnCondition>();
+		onSmashed.condition = smashed;
+		onSmashed.enabled = false;
 		var interaction = root.AddComponent<ConditionPlayerInteraction>();
 		root.SetActive(true);
 		EngineHost.RunFrames(2);
 		PlayerActionManager player = PlayerActionManager.GetPlayers()[0];
-		smashed.InitializeCondition();
+		onSmashed.InitializeAction();
 		interaction.InitializeCondition();
 		player.powerUp = hammer;
 		player.dragEnabled = true;
@@ -333,6 +336,7 @@ public class ScriptingTests
 		EngineHost.RunFrames(1);
 		Assert.True(hammer == null);
 		PowerUp_Hammer[] hammers = Object.FindObjectsOfType<PowerUp_Hammer>();
+		Assert.Single(hammers);
 		Assert.Equal(new Vector3(1, 0, 1), hammers[0].transform.position);
 		Assert.Equal("TRY AGAIN", help.messageLabel.text);
 		Assert.False(smashed.Test());
