@@ -49,6 +49,19 @@ public class AudioManager : MonoBehaviour {
         audioSourcesPool = EntityPool.GetPoolForGameObject(pref);
     }
 
+    // The music source's own loop is off: a looping song plays again secondsBetweenLoops after it ends.
+    protected float lastTimeMusicPlayed = -1;
+
+    void Update(){
+        if(!loopMusic || _musicSource == null)
+            return;
+
+        if(_musicSource.isPlaying)
+            lastTimeMusicPlayed = Time.unscaledTime;
+        else if(lastTimeMusicPlayed >= 0 && Time.unscaledTime - lastTimeMusicPlayed >= secondsBetweenLoops)
+            _musicSource.Play ();
+    }
+
     void OnDestroy() {
         if(_musicSource != null)
             _musicSource.Stop ();
@@ -63,6 +76,7 @@ public class AudioManager : MonoBehaviour {
     }
 
     public void StopMusic(){
+        loopMusic = false;
         if(_musicSource != null && _musicSource.isPlaying){
             _musicSource.Stop ();
         }

@@ -107,6 +107,27 @@ public class AudioVisualTests
 	}
 
 	[Fact]
+	public void LoopingMusicPlaysAgainAfterItsGapUntilStopped()
+	{
+		GameObject root = Go("AudioManager", default(Vector3), false);
+		AudioManager manager = root.AddComponent<AudioManager>();
+		AudioSource music = manager._musicSource = root.AddComponent<AudioSource>();
+		music.clip = new AudioClip { length = 2f };
+		music.loop = true;
+		manager.secondsBetweenLoops = 3f;
+		root.SetActive(true);
+		music.Play();
+
+		EngineHost.RunSeconds(2.5f);
+		Assert.False(music.isPlaying);
+		EngineHost.RunSeconds(2.7f);
+		Assert.True(music.isPlaying);
+		manager.StopMusic();
+		EngineHost.RunSeconds(7f);
+		Assert.False(music.isPlaying);
+	}
+
+	[Fact]
 	public void OnDemandAudioManagerPlaysFx()
 	{
 		AudioClip clip = new AudioClip();
