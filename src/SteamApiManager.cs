@@ -1,9 +1,7 @@
 /*
- * Keeps the Steam API running for the whole game on one persistent object. On creation it makes
- * sure the game was started through Steam (the licence check: otherwise Steam relaunches it and
- * this copy quits), then starts the API, resetting stats and achievements when
- * Platform.SteamResetAchievements asks for it (testing). It runs the Steam callbacks every frame
- * and shuts the API down when the game quits.
+ * Keeps the Steam API running for the whole game on one persistent object. On creation it starts
+ * the API, resetting stats and achievements when Platform.SteamResetAchievements asks for it
+ * (testing). It runs the Steam callbacks every frame and shuts the API down when the game quits.
  */
 using UnityEngine;
 using Steamworks;
@@ -37,12 +35,6 @@ public class SteamApiManager : MonoBehaviour
 
 		instance = this;
 		DontDestroyOnLoad(gameObject);
-
-		if (SteamAPI.RestartAppIfNecessary(new AppId_t(Platform.SteamAppId)))
-		{
-			Application.Quit();
-			return;
-		}
 
 		mInitialized = SteamAPI.Init();
 		if (!mInitialized)

@@ -99,12 +99,6 @@ namespace Steamworks
 			};
 		}
 
-		public static bool RestartAppIfNecessary(AppId_t ownAppId)
-		{
-			appId = ownAppId.m_AppId;
-			return false;
-		}
-
 		public static bool Init()
 		{
 			running = true;
