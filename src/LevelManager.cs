@@ -205,6 +205,7 @@ public class LevelManager : MonoBehaviour
 
 		if (levelInfos.Count == 0)
 		{
+			isEnded = true;
 			if (sceneEndListeners != null)
 			{
 				sceneEndListeners(oldLevel);

@@ -132,9 +132,10 @@ public class LevelScoreTests
 		Row(Type.Water, 1, 3);
 		int pieces = Object.FindObjectsOfType<Piece>().Length;
 		EngineHost.RunSeconds(30f);
+		Assert.True(Object.FindObjectsOfType<Piece>().Length <= pieces);
+		FillWithoutCombos();
 
 		Assert.Equal(new[] { true }, results);
-		Assert.True(Object.FindObjectsOfType<Piece>().Length <= pieces);
 	}
 
 	[Fact]
