@@ -97,7 +97,8 @@ public class ObjectDropper : MonoBehaviour
 		}
 
 		// Check if we are on the tile: in that case stop falling.
-		Vector3 thisHeight = moveController.transform.position;
+		Transform fallingTransform = moveController != null ? moveController.transform : transform;
+		Vector3 thisHeight = fallingTransform.position;
 		if ( thisHeight.y <= targetTilePosition.y ) {
 			// Shake the camera.
 			if ( shakeOnLanding > 0.0f ) {
@@ -106,10 +107,12 @@ public class ObjectDropper : MonoBehaviour
 			RejectControllersBelow();
 
 			// Update the tile.
-			moveController.ReserveTile( targetTile );
+			if ( moveController != null ) {
+				moveController.ReserveTile( targetTile );
+			}
 
 			// Warp to targetTile.
-			moveController.transform.position = targetTilePosition;
+			fallingTransform.position = targetTilePosition;
 
 			// Particles.
 			for ( int i = 0;i < dustParticleSystems.Length;i++ ) {
@@ -133,7 +136,9 @@ public class ObjectDropper : MonoBehaviour
 			RejectControllersBelow(true);
 
 			// Update the target tile so that controllers can't move into it while it's falling.
-			moveController.ReserveTile( targetTile );
+			if ( moveController != null ) {
+				moveController.ReserveTile( targetTile );
+			}
 
 			// Note that we have surpassed the height threshold.
 			heightThresholdSurpassed = true;
@@ -142,7 +147,7 @@ public class ObjectDropper : MonoBehaviour
 		// Apply 'gravity'.
 		if ( fallingSpeedFactor > 0 ) {
 			currentSpeed += gravity.y * Time.deltaTime;
-			moveController.transform.position = Vector3.MoveTowards( thisHeight, targetTilePosition, Mathf.Abs(currentSpeed*Time.deltaTime) );
+			fallingTransform.position = Vector3.MoveTowards( thisHeight, targetTilePosition, Mathf.Abs(currentSpeed*Time.deltaTime) );
 		}
 	}
 

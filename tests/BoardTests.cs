@@ -175,6 +175,9 @@ public class BoardTests
 		Piece above = creator.CreatePieceAt(2, 3, Piece.PieceType.Stone, Piece.PieceItem.Shovel);
 		Piece off = creator.CreatePieceAt(9, 9, Piece.PieceType.Stone, Piece.PieceItem.Shovel);
 		creator.CreateSeveralPieces(2);
+		GameObject crate = new GameObject("Crate");
+		crate.transform.position = new Vector3(0, 5, 0);
+		crate.AddComponent<ObjectDropper>().targetTile = panel.GetTileAt(3, 3);
 		EngineHost.RunSeconds(2f);
 
 		Assert.True(belowSettled);
@@ -183,6 +186,7 @@ public class BoardTests
 		Assert.Equal(Piece.PieceType.Stone, above.type);
 		Assert.Null(off);
 		Assert.Equal(3, Object.FindObjectsOfType<Piece>().Length);
+		Assert.Equal(Vector3.zero, crate.transform.position);
 	}
 
 	[Fact]
