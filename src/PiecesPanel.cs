@@ -566,28 +566,28 @@ public class PiecesPanel : MonoBehaviour
 
         int idx = (tile.x + 1) * rows + tile.y;
 
-        if (idx > 0 && idx < controllersTargetTiles.Length) {
+        if (idx >= 0 && idx < controllersTargetTiles.Length) {
             MoveController mv = controllersTargetTiles[idx];
             if(mv != null)
                 neighbours.Add(controllersTargetTiles[idx]);
         }
         idx = (tile.x - 1) * rows + tile.y;
 
-        if (idx > 0 && idx < controllersTargetTiles.Length) {
+        if (idx >= 0 && idx < controllersTargetTiles.Length) {
             MoveController mv = controllersTargetTiles[idx];
             if (mv != null)
                 neighbours.Add(controllersTargetTiles[idx]);
         }
         idx = tile.x  * rows + (tile.y+1);
 
-        if (idx > 0 && idx < controllersTargetTiles.Length) {
+        if (tile.y + 1 < rows && idx >= 0 && idx < controllersTargetTiles.Length) {
             MoveController mv = controllersTargetTiles[idx];
             if (mv != null)
                 neighbours.Add(controllersTargetTiles[idx]);
         }
         idx = tile.x * rows + (tile.y-1);
 
-        if (idx > 0 && idx < controllersTargetTiles.Length) {
+        if (tile.y > 0 && idx >= 0 && idx < controllersTargetTiles.Length) {
             MoveController mv = controllersTargetTiles[idx];
             if (mv != null)
                 neighbours.Add(controllersTargetTiles[idx]);

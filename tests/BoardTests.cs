@@ -137,6 +137,12 @@ public class BoardTests
 			PieceTile border = panel.GetRandomFreeBorderTile();
 			Assert.True(border.isPeripheralTile && border != player.tile);
 		}
+		foreach (PieceTile corner in panel.GetFreeCorners())
+		{
+			creator.CreatePieceAt(corner.x, corner.y, Piece.PieceType.Brick, Piece.PieceItem.Saw);
+		}
+		EngineHost.RunSeconds(2f);
+		Assert.Equal(new[] { panel.ControllerAt(6, 6) }, panel.ControllerAtNeighbours(panel.GetTileAt(5, 6)));
 	}
 
 	[Fact]
