@@ -91,6 +91,13 @@ public class PiecesPanel : MonoBehaviour
             return;
         }
 
+        // A board made before already counts its border in rows and columns
+        if (borderAutoMapper != null && tiles.Length > 0)
+        {
+            rows -= 2;
+            columns -= 2;
+        }
+
         GameObject[] gridTiles = tileAutoMapper.MakeGrid(rows, 1, columns, ref mTileSize);
 
         // Create border

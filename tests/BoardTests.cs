@@ -79,6 +79,8 @@ public class BoardTests
 	public void NonSquareBoardFindsEachTileByItsCoordinates()
 	{
 		PiecesPanel panel = Load(root => { PiecesPanel p = root.GetComponentsInChildren<PiecesPanel>(true)[0]; p.rows = 3; p.columns = 5; });
+		panel.CreatePanel();
+		EngineHost.RunFrames(1);
 
 		for (int x = 0; x < 7; x++)
 		{
