@@ -31,9 +31,6 @@ public class PopWithLevel : MonoBehaviour
 	{
 		if(objectToPop == null) return;
 		
-		GameObject newPop = GameObjectUtils.Instantiate(popPrefab) as GameObject;
-		
-		
 		float totalDistance = (objectToPop.transform.position - transform.position).magnitude - initialOffset;
 		if(totalDistance > (metersPerLevel * level) + initialOffset)
 		{
@@ -42,6 +39,7 @@ public class PopWithLevel : MonoBehaviour
 		
 		float totalDelay = (totalDistance / ((metersPerLevel * level) + initialOffset)) * delayPerMeter;
 		
+		GameObject newPop = GameObjectUtils.Instantiate(popPrefab) as GameObject;
 		PopObject pop = newPop.GetComponent<PopObject>();
 		pop.Pop(objectToPop, totalDelay);
 	}

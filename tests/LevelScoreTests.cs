@@ -215,6 +215,9 @@ public class LevelScoreTests
 			scenery = Child(root, "Tree");
 			scenery.tag = "Poppable";
 			scenery.transform.position = new Vector3(10, 0, 0);
+			GameObject far = Child(root, "Far");
+			far.tag = "Poppable";
+			far.transform.position = new Vector3(99, 0, 0);
 			PopWithLevel popper = Add<PopWithLevel>(root);
 			popper.popPrefab = EngineHost.CreatePrefab("Pop");
 			popper.popPrefab.AddComponent<PopObject>().transformPlaceholder = Child(popper.popPrefab, "Holder").transform;
@@ -223,6 +226,7 @@ public class LevelScoreTests
 		LevelRequisitesUI list = Object.FindObjectOfType<LevelRequisitesUI>();
 		Assert.Equal(new[] { "2", "2" }, list.requisiteUIs.ConvertAll(r => r.requisiteLabel.text));
 		Assert.NotNull(scenery.transform.parent.parent.GetComponent<PopObject>());
+		Assert.Single(Object.FindObjectsOfType<PopObject>());
 
 		Row(Type.Water, 1, 4, 1.7f);
 		Assert.Equal("+2", Object.FindObjectOfType<ComboFeedbackUI>().messageLabel.text);
