@@ -33,6 +33,7 @@ public class LiftWithShake : MonoBehaviour {
 	}
 	
 	protected void OnLevelStart(LevelInfo levelInfo) {
+		levelManager.levelEndListeners -= OnLevelEnd;
 		levelManager.levelEndListeners += OnLevelEnd;
 		
 		Vector3 direction = directionTransform != null ? -directionTransform.forward : -Camera.main.transform.forward;
