@@ -141,6 +141,7 @@ public class SurvivalRules : MonoBehaviour
 
 		LevelManager lm = LevelManager.instance;
 		HashSet<Piece.PieceItem> pias = new HashSet<Piece.PieceItem>(lm.pieceItemsAvailable);
+		itemsLeft.Clear();
 		for (int i = 0; i < 7; ++i)
 		{
 			if (pias.Contains((Piece.PieceItem)i))
@@ -151,6 +152,7 @@ public class SurvivalRules : MonoBehaviour
 		}
 
 		HashSet<Piece.PieceType> pts = new HashSet<Piece.PieceType>(lm.pieceTypesAvailable);
+		typesLeft.Clear();
 		for (int i = 0; i < 7; ++i)
 		{
 			if (pts.Contains((Piece.PieceType)i))
