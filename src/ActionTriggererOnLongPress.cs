@@ -38,6 +38,7 @@ public class ActionTriggererOnLongPress : ActionTriggerer {
     }
 
     public override void InitializeAction (){
+        base.InitializeAction();
         seconds = 0;
     }
 
