@@ -188,7 +188,7 @@ public class PieceCreator : MonoBehaviour
 			pieceScript.item = item;
 		}
 
-		MoveController controller = pieceScript.GetComponent<MoveController>();
+		MoveController controller = piece.GetComponent<MoveController>();
 		if ( controller != null ) {
 			// Initialize the controller.
 			controller.panel = panel;
