@@ -44,7 +44,7 @@ public class UnlockNextLevel : MonoBehaviour
 	public void UnlockNext(bool skipOne)
 	{
 		int nextLevel = Application.loadedLevel + (skipOne ? 2 : 1);
-		if(nextLevel > Application.levelCount) return;
+		if(nextLevel >= Application.levelCount) return;
 		
 		int lastDonePlayerPreferences = PlayerPrefs.GetInt("MaxUnlockedLevel", -1);
 		
