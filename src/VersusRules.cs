@@ -126,6 +126,9 @@ public class VersusRules : MonoBehaviour, VersusRequisitesInterface {
 	
 	protected void UpdateAvailableTypes() {
 		LevelManager manager = LevelManager.instance;
+		if(manager == null) {
+			return;
+		}
 		
 		HashSet<Piece.PieceItem> itemsSet = new HashSet<Piece.PieceItem>();
 		
