@@ -16,6 +16,7 @@ public class ObjectDropper : MonoBehaviour
 	public ParticleSystem[] dustParticleSystems = new ParticleSystem[0];
 	protected Vector3 gravity;
 	protected float currentSpeed;
+	protected Coroutine growShadowCoroutine;
 	public float fallingSpeedFactor = 1.0f;
 
 	protected float mDistanceToTile;
@@ -228,7 +229,9 @@ public class ObjectDropper : MonoBehaviour
 
 		// Stop this script.
 		targetTile = null;
-		StopCoroutine( GrowShadow() );
+		if ( growShadowCoroutine != null ) {
+			StopCoroutine( growShadowCoroutine );
+		}
 		enabled = false;
 	}
 
@@ -254,7 +257,7 @@ public class ObjectDropper : MonoBehaviour
 			shadowProjector.enabled = true;
 		}
 
-		StartCoroutine( GrowShadow() );
+		growShadowCoroutine = StartCoroutine( GrowShadow() );
 	}
 
 	protected IEnumerator GrowShadow() {
