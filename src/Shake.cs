@@ -72,9 +72,10 @@ public class Shake : MonoBehaviour {
                 tempParent.localPosition = currentForce * timeScale;
                 if (!followParent) tempParent.position += initialPosition;
 
-                // The force is pulled each frame by the difference between initialPosition and the
-                // parent's local position, scaled by deltaTime and decay.
-                currentForce += (initialPosition - tempParent.localPosition) * deltaTime * decay;
+                // The force is pulled each frame by the difference between the rest position
+                // (initialPosition, or zero when following the parent) and the parent's local
+                // position, scaled by deltaTime and decay.
+                currentForce += ((followParent ? Vector3.zero : initialPosition) - tempParent.localPosition) * deltaTime * decay;
             }
 
             if (currentIntensity > 0.0f) {

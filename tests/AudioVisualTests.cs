@@ -277,6 +277,13 @@ public class AudioVisualTests
 		Assert.True(cam.position.x > 0.9f);
 		EngineHost.RunSeconds(6f);
 		Near(cam.position, rest);
+		Transform rig = Go("Rig", rest).transform;
+		cam.parent = rig;
+		shake.followParent = true;
+		shake.DirectionalShake(new Vector3(1, 0, 0));
+		EngineHost.RunSeconds(6f);
+		Near(cam.position, rest);
+		Assert.Same(rig, cam.parent);
 		Add<ShakeCamera>("Quake");
 		EngineHost.RunFrames(1);
 		Assert.NotEqual(rest, cam.position);
