@@ -385,8 +385,7 @@ public class PlayerMoveController : MoveController
 			stillMoving = true;
 			animator.SetTrigger(hashedTrigger_Falling);
 			animator.SetBool(hashedBool_Walking, false);
-			if (isOnTheAir && !isOnTop)
-				isOnTheAir = false;
+			StartCoroutine(ResetOnTheAir(moveTime));
 			
 			nextTileMarker.ChangeTile(nextTile, false);
 			return result;

@@ -119,7 +119,9 @@ public class PlayerInputTests
 		Step(-1, 0);
 		bool onTop = player.isOnTop && player.transform.parent == w.transform && player.tile == w.tile;
 		Hold(ActionKeys.Jump, false);
-		Step(0, 1);
+		Step(0, 1, 0.2f);
+		bool inTheAir = player.isOnTheAir && At(player) == (3, 1);
+		EngineHost.RunSeconds(0.4f);
 
 		Assert.Equal((3, 1), blocked);
 		Assert.True(error);
@@ -127,7 +129,8 @@ public class PlayerInputTests
 		Assert.Equal((3, 1), dragged);
 		Assert.Equal((1, 1), At(b));
 		Assert.True(onTop);
-		Assert.False(player.isOnTop);
+		Assert.True(inTheAir);
+		Assert.False(player.isOnTop || player.isOnTheAir);
 		Assert.Null(player.transform.parent);
 		Assert.Equal((3, 2), At(player));
 		Assert.Same(player, panel.ControllerAt(3, 2));
