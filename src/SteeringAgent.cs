@@ -79,7 +79,7 @@ public class SteeringAgent : MonoBehaviour {
 			transform.Translate(velocity * time, Space.World);
 			
 			//orientation
-			if(faceMovementDirection) {
+			if(faceMovementDirection && velocity != Vector3.zero) {
 				FaceDirection();
 			}
 			

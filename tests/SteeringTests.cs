@@ -66,6 +66,10 @@ public class SteeringTests
 		EngineHost.RunSeconds(1f);
 		Assert.Equal(Vector3.zero, agent.velocity);
 		Near(p, agent.transform.position, 0.06f);
+		agent.steeringAlgorithm = null;
+		agent.Play();
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(90, agent.transform.eulerAngles.y, 0);
 	}
 
 	[Fact]
