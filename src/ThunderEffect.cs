@@ -23,6 +23,7 @@ public class ThunderEffect : MonoBehaviour
 	public float timeBetweenThunders = 15;
 	public float timeThreshold = 5;
 	protected IEnumerator torment;
+	protected IEnumerator flash;
 
 	void Start()
 	{
@@ -80,8 +81,9 @@ public class ThunderEffect : MonoBehaviour
 
 	public void CastThunder()
 	{
-		StopCoroutine( InternalCastThunder() );
-		StartCoroutine( InternalCastThunder() );
+		if( flash != null )
+			StopCoroutine( flash );
+		StartCoroutine( flash = InternalCastThunder() );
 	}
 
 	protected IEnumerator InternalCastThunder()
@@ -101,10 +103,11 @@ public class ThunderEffect : MonoBehaviour
 		{
 			yield return null;
 
+			currentTime += Time.deltaTime;
+
 			if( thunderLight == null )
 				continue;
 
-			currentTime += Time.deltaTime;
 			thunderLight.intensity = initialIntensity + ( lightningCurve.Evaluate( currentTime / duration) * intensity );
 		}
 
