@@ -25,7 +25,7 @@ public class PaintForest : MonoBehaviour {
         for (int i = 0; i < modifiableMeshes.Length; i++)
         {
             // Color32.Lerp blends each channel: black and (200,100,0) at t=0.5 give (100,50,0).
-            Color32 color = Color32.Lerp(colors[0], colors[1], Random.Range(0.0f, 1.0f));
+            Color32 color = Color32.Lerp(colors[0], colors[Mathf.Min(1, colors.Length - 1)], Random.Range(0.0f, 1.0f));
             modifiableMeshes[i].ApplyColor(color);
         }
     }
