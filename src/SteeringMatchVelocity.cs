@@ -10,7 +10,7 @@ public class SteeringMatchVelocity : ISteeringAlgorithm {
 	protected float sqrMaxAcceleration;
 	
 	public override Vector3 LinearSteering(SteeringAgent agent) {
-		if(agent == null)
+		if(agent == null || target == null)
 			return Vector3.zero;
 		
 		Vector3 direction = target.velocity - agent.velocity;
