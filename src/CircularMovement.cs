@@ -12,8 +12,8 @@ public class CircularMovement : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         Vector3 movement = Vector3.Scale(new Vector3(Mathf.Sin(Time.timeSinceLevelLoad * speed.x), Mathf.Cos(Time.timeSinceLevelLoad * speed.y), Mathf.Cos(Time.timeSinceLevelLoad * speed.z)), amplitude);
-        // The offset is added, not assigned, so amplitude scales each frame's step rather than the
-        // size of the path.
-        transform.position += movement;
+        // The offset is a velocity scaled by frame time, so the path swings amplitude / speed either
+        // way on each axis whatever the frame rate.
+        transform.position += movement * Time.deltaTime;
 	}
 }

@@ -364,7 +364,7 @@ public class AudioVisualTests
 		Transform tilted = Add<TiltConstant>("Tilted").transform, sign = Add<UILookAtCamera>("Sign").transform;
 		EngineHost.RunFrames(1);
 		float t = Time.timeSinceLevelLoad;
-		Near(bird.position, new Vector3(Mathf.Sin(t), Mathf.Cos(t), Mathf.Cos(t)));
+		Near(bird.position, new Vector3(Mathf.Sin(t), Mathf.Cos(t), Mathf.Cos(t)) * Time.deltaTime);
 		EngineHost.RunSeconds(1f);
 		Near((Vector3)water.material.mainTextureOffset, new Vector3(0.5f * Time.time, 0, 0));
 		Near(Object.FindObjectOfType<RotateContinuosly>().transform.eulerAngles.y, 90f * Time.time, 0.1f);
