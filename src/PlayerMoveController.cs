@@ -492,7 +492,8 @@ public class PlayerMoveController : MoveController
 		if (audio != null && hitReceivedClip != null)
 		{
 			audio.PlayOneShot(hitReceivedClip);
-			audio.PlayOneShot(recoverClip);
+			if (recoverClip != null)
+				audio.PlayOneShot(recoverClip);
 		}
 		Shake.StartCameraShake(shakeOnHit);
 	}
