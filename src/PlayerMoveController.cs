@@ -385,8 +385,7 @@ public class PlayerMoveController : MoveController
 			stillMoving = true;
 			animator.SetTrigger(hashedTrigger_Falling);
 			animator.SetBool(hashedBool_Walking, false);
-			if (isOnTheAir && !isOnTop)
-				isOnTheAir = false;
+			StartCoroutine(ResetOnTheAir(moveTime));
 			
 			nextTileMarker.ChangeTile(nextTile, false);
 			return result;
@@ -493,7 +492,8 @@ public class PlayerMoveController : MoveController
 		if (audio != null && hitReceivedClip != null)
 		{
 			audio.PlayOneShot(hitReceivedClip);
-			audio.PlayOneShot(recoverClip);
+			if (recoverClip != null)
+				audio.PlayOneShot(recoverClip);
 		}
 		Shake.StartCameraShake(shakeOnHit);
 	}
