@@ -179,7 +179,10 @@ public class UserInputManager : MonoBehaviour
 		{
 			UserInput inp = inputs[i];
 
-			inp.useUIControls = uiInputs;
+			if (inp.useUIControls == uiInputs)
+			{
+				inp.enabled = false;
+			}
 		}
 	}
 

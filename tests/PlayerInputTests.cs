@@ -243,6 +243,13 @@ public class PlayerInputTests
 		Assert.Equal(start, At(player));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(input.useUIControls);
+
+		UserInputManager.instance.DisableUserInputs();
+		Step(0, 1);
+		Assert.Equal(start, At(player));
+		UserInputManager.instance.EnableUserInputs();
+		Step(0, 1);
+		Assert.NotEqual(start, At(player));
 	}
 
 	static string Maps()
