@@ -14,7 +14,7 @@ public class ResultUI : MonoBehaviour {
     
     public UILabel rankLabel;
     
-    public float changeSpeed = 4f;
+    public float changeSpeed = 1000f;
 
     protected float targetValue {
         get {

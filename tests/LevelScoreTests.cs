@@ -150,7 +150,6 @@ public class LevelScoreTests
 			ResultUI result = loss.AddComponent<ResultUI>();
 			result.scoreLabel = Add<UILabel>(loss, "Score");
 			result.rankLabel = Add<UILabel>(loss, "Rank");
-			result.changeSpeed = 1000f;
 			Add<ShowUIOnLevelEnd>(root).lossPrefab = loss;
 		}, "GameOver");
 		bool? victory = null;
