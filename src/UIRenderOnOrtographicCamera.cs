@@ -33,6 +33,11 @@ public class UIRenderOnOrtographicCamera : MonoBehaviour
 		initialPosition = transform.localPosition;
 	}
 
+	void OnDisable()
+	{
+		transform.localPosition = initialPosition;
+	}
+
 	// Update is called once per frame
 	void LateUpdate ()
 	{

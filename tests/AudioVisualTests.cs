@@ -378,6 +378,9 @@ public class AudioVisualTests
 		top.Reposition();
 		Near(label.transform.position.y, 2.5f);
 		EngineHost.RunFrames(1);
+		label.SetActive(false);
+		label.SetActive(true);
+		EngineHost.RunFrames(1);
 		Near(flat.WorldToNormalizedViewportPoint(label.transform.position), cam.WorldToNormalizedViewportPoint(new Vector3(0, 2.5f, 0)));
 	}
 
