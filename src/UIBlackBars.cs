@@ -114,6 +114,11 @@ public class UIBlackBars : MonoBehaviour {
         if(tweenTopBar!=null) {
 			tweenTopBar.Play(false);
 		}
+		
+		if(actionToPlayOnHide!=null)
+		{
+			actionToPlayOnHide.Act();
+		}
 	}
 	
 	protected virtual void BarsHidden()

@@ -503,12 +503,16 @@ public class AudioVisualTests
 		UIBlackBars black = bars.AddComponent<UIBlackBars>();
 		black.tweenBottomBar = Bar(-600, -500);
 		black.tweenTopBar = Bar(600, 500);
+		ActionActivateGameObject onHide = Add<ActionActivateGameObject>("OnHide");
+		black.actionToPlayOnHide = onHide;
+		onHide.objectToActivate = Go("Shown", default(Vector3), false);
 		bars.SetActive(true);
 		EngineHost.RunFrames(1);
 
 		UIBlackBars.HideBars();
 		EngineHost.RunSeconds(1.1f);
 		Assert.False(bars.activeSelf);
+		Assert.True(onHide.objectToActivate.activeSelf);
 		Near(black.tweenTopBar.value, new Vector3(0, 600, 0));
 		UIBlackBars.ShowBars();
 		EngineHost.RunSeconds(1.1f);
