@@ -8,7 +8,7 @@ public class UIMoveCameraToPoint : MonoBehaviour {
 	public void moveCamera(){	
 		Vector3 rayDirection = Camera.main.transform.forward;
 		RaycastHit hitInfo;
-		int layer = LayerMask.NameToLayer("default");
+		int layer = 1 << LayerMask.NameToLayer("Default");
 		if(Physics.Raycast(Camera.main.transform.position,rayDirection, out hitInfo, float.PositiveInfinity, layer)){
 			Vector3 targetPos= target.transform.position;
 			Debug.Log("CameraNewPos: " + (-Camera.main.transform.forward * hitInfo.distance + targetPos));
