@@ -293,7 +293,7 @@ public class UISceneLoader : MonoBehaviour
 
         if (keyState == KeyState.Up)
         {
-            if (actionKey == ActionKeys.MenuSubmit)
+            if (actionKey == ActionKeys.MenuSubmit && waitingForButton)
             {
 
                 waitingForButton = false;
