@@ -19,6 +19,8 @@ public class UIToTextureCamera : MonoBehaviour {
     }
 
     void OnDestroy() {
-        camera = null;
+        if (camera == GetComponent<Camera>()) {
+            camera = null;
+        }
     }
 }
