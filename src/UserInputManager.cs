@@ -132,7 +132,7 @@ public class UserInputManager : MonoBehaviour
 			}
 		}
 
-		for (int j = 1; j < limit; ++j)
+		for (int j = 0; j < limit; ++j)
 		{
 			if (last.lastKeyInputTime < inputs[j].lastKeyInputTime)
 			{
