@@ -173,15 +173,15 @@ public class LevelRequisitesUI : MonoBehaviour {
                     requisiteUIs.Add(requisite);
                 }
             }
+        }
 
-            int requisitesCount = requisiteUIs.Count;
-            if (requisitesCount > requisitesAmount) {
-                for (int j = requisitesAmount; j < requisitesCount; ++j) {
-                    Destroy(requisiteUIs[j].gameObject);
-                }
-                
-                requisiteUIs.RemoveRange(requisitesAmount, requisitesCount - requisitesAmount);
+        int requisitesCount = requisiteUIs.Count;
+        if (requisitesCount > requisitesAmount) {
+            for (int j = requisitesAmount; j < requisitesCount; ++j) {
+                Destroy(requisiteUIs[j].gameObject);
             }
+            
+            requisiteUIs.RemoveRange(requisitesAmount, requisitesCount - requisitesAmount);
         }
         
         Vector3 bottomTargetPosition = bottomPlaceholderInitialPosition - Vector3.up * Mathf.Max(0, currentRequisites.requisites.Count - minRequisitesToIncreasePanel) * spaceBetweenRequisites * requisitesParent.localScale.y;
