@@ -44,7 +44,12 @@ public class UIOptionsSelector : MonoBehaviour {
                 selectedListeners(this, index);
             }
 
+            bool changed = mCurrentIndex != index;
             mCurrentIndex = index;
+
+            if (changed) {
+                selectEvent.Invoke();
+            }
         }
     }
 
