@@ -132,7 +132,7 @@ public class UserInputManager : MonoBehaviour
 			}
 		}
 
-		for (int j = 1; j < limit; ++j)
+		for (int j = 0; j < limit; ++j)
 		{
 			if (last.lastKeyInputTime < inputs[j].lastKeyInputTime)
 			{
@@ -179,7 +179,10 @@ public class UserInputManager : MonoBehaviour
 		{
 			UserInput inp = inputs[i];
 
-			inp.useUIControls = uiInputs;
+			if (inp.useUIControls == uiInputs)
+			{
+				inp.enabled = false;
+			}
 		}
 	}
 

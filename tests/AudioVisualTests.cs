@@ -385,6 +385,9 @@ public class AudioVisualTests
 		top.Reposition();
 		Near(label.transform.position.y, 2.5f);
 		EngineHost.RunFrames(1);
+		label.SetActive(false);
+		label.SetActive(true);
+		EngineHost.RunFrames(1);
 		Near(flat.WorldToNormalizedViewportPoint(label.transform.position), cam.WorldToNormalizedViewportPoint(new Vector3(0, 2.5f, 0)));
 	}
 
@@ -507,12 +510,16 @@ public class AudioVisualTests
 		UIBlackBars black = bars.AddComponent<UIBlackBars>();
 		black.tweenBottomBar = Bar(-600, -500);
 		black.tweenTopBar = Bar(600, 500);
+		ActionActivateGameObject onHide = Add<ActionActivateGameObject>("OnHide");
+		black.actionToPlayOnHide = onHide;
+		onHide.objectToActivate = Go("Shown", default(Vector3), false);
 		bars.SetActive(true);
 		EngineHost.RunFrames(1);
 
 		UIBlackBars.HideBars();
 		EngineHost.RunSeconds(1.1f);
 		Assert.False(bars.activeSelf);
+		Assert.True(onHide.objectToActivate.activeSelf);
 		Near(black.tweenTopBar.value, new Vector3(0, 600, 0));
 		UIBlackBars.ShowBars();
 		EngineHost.RunSeconds(1.1f);
