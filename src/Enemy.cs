@@ -385,8 +385,7 @@ public class Enemy : MonoBehaviour
     {
         if (secondsInState > secondsDamaged)
         {
-            if (pieceGrabbed == null)
-                state = State.GrabbingPiece;
+            state = State.GrabbingPiece;
         }
     }
 

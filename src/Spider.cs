@@ -408,7 +408,7 @@ public class Spider : MonoBehaviour
 
     protected void Damaged()
     {
-        if (secondsInState > secondsDamaged && pieceGrabbed == null)
+        if (secondsInState > secondsDamaged)
         {
             state = State.GrabbingPiece;
         }

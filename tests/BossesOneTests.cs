@@ -149,7 +149,8 @@ public class BossesOneTests
 		EngineHost.RunFrames(2);
 		Assert.Equal(Spider.State.Damaged, spider.state);
 		Assert.True(spider.animator.GetBool(Spider.hashed_TR_Damaged));
-		EngineHost.RunSeconds(2f);
+		RunUntil(() => spider.state == Spider.State.Idle); // hit while holding its piece, it carries on with it
+		Assert.Same(carried, Panel.PieceAt(carried.tile.x, carried.tile.y));
 		ComboOf(Piece.PieceType.Metallic);
 		RunUntil(() => spider.damageable.isDead);
 		EngineHost.RunFrames(1);
@@ -189,13 +190,13 @@ public class BossesOneTests
 		enemy.damageEvent.AddListener(() => damageEvents++);
 		enemy.deathListeners += () => deaths++;
 		enemy.deathEvent.AddListener(() => deathEvents++);
-		EngineHost.RunSeconds(2f);
-		Assert.Equal(2, Landed(Piece.PieceType.Metallic).Count);
+		RunUntil(() => enemy.state == Enemy.State.Idle && enemy.pieceGrabTransform.childCount == 1);
+		Assert.Equal(3, Landed(Piece.PieceType.Metallic).Count);
 
 		ComboOf(Piece.PieceType.Metallic);
 		RunUntil(() => enemy.currentLifes < 2);
 		Assert.Equal(Enemy.State.Damaged, enemy.state);
-		EngineHost.RunSeconds(2f);
+		RunUntil(() => enemy.state == Enemy.State.Idle); // hit while holding its piece, it carries on with it
 		ComboOf(Piece.PieceType.Metallic);
 		RunUntil(() => enemy.currentLifes == 0);
 
