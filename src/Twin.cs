@@ -410,7 +410,7 @@ public class Twin : MonoBehaviour
     
     public void OnPlayerMoved(MoveController controller, bool willMove)
     {
-        if (controller.targetTile != null && controller.targetTile.isPeripheralTile)
+        if (castFireBalls && controller.targetTile != null && controller.targetTile.isPeripheralTile)
         {
             state = State.ThrowingBall;
         }

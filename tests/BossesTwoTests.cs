@@ -292,12 +292,14 @@ public class BossesTwoTests
 		Assert.True(RunUntil(() => caster.state != global::Twin.State.Magic, 1));
 		Assert.True(sun.intensity == 1 && helper.state != global::Twin.State.Support && glow.light.intensity < 0.01f);
 
+		caster.castFireBalls = false;
 		InputHost.SetAxis(0, InputMappings.Horizontal, 1);
 		EngineHost.RunSeconds(0.2f);
 		InputHost.SetAxis(0, InputMappings.Horizontal, 0);
-		Assert.True(player.tile.isPeripheralTile && caster.state == global::Twin.State.ThrowingBall);
-		Assert.Equal(2, Object.FindObjectsOfType<TwinFireball>().Length);
-		Assert.True(RunUntil(() => Array.IndexOf(Panel.GetCorners(), player.tile) >= 0, 2));
+		Assert.True(player.tile.isPeripheralTile && helper.state == global::Twin.State.ThrowingBall);
+		Assert.Single(Object.FindObjectsOfType<TwinFireball>());
+		Assert.True(RunUntil(() => Array.IndexOf(Panel.GetCorners(), player.tile) >= 0, 4));
+		Assert.NotEqual(global::Twin.State.ThrowingBall, caster.state); // it throws none and goes on idling and moving
 	}
 
 	[Fact]
