@@ -118,7 +118,10 @@ public class GyrocopterStart : MonoBehaviour
 		yield return StartCoroutine(WaitForAnimationEvent());
 		if (followCameraParent != null)
 		{
-			Destroy(focusCamera.gameObject);
+			if (focusCamera != null)
+			{
+				Destroy(focusCamera.gameObject);
+			}
 			followCameraParent.gameObject.SetActive(true);
 			followCameraParent.transform.parent = gyrocopter.transform;
 			followCameraParent.transform.localPosition = Vector3.zero;
@@ -143,7 +146,10 @@ public class GyrocopterStart : MonoBehaviour
 			positionIndex++;
 		}
 		gyrocopter.agent.velocity = Vector3.zero;
-		gyrocopter.transform.LookAt(michaelBayCamera.transform.position);
+		if (michaelBayCamera != null)
+		{
+			gyrocopter.transform.LookAt(michaelBayCamera.transform.position);
+		}
 		yield return StartCoroutine(WaitForAnimationEvent());
 		if (michaelBayCamera != null)
 		{

@@ -330,7 +330,7 @@ public class BossesTwoTests
 	GameObject screen;
 
 	// The level scene with the gyrocopter, its seek algorithm, a UI stack and the intro or the end.
-	T LoadGyroScene<T>(int lifes) where T : MonoBehaviour
+	T LoadGyroScene<T>(int lifes, Action<T> setup = null) where T : MonoBehaviour
 	{
 		T script = null;
 		screen = EngineHost.CreatePrefab("Screen");
@@ -386,6 +386,7 @@ public class BossesTwoTests
 				end.skipUIToActivate = Child(root, "SkipUI");
 				end.skipUIToActivate.SetActive(false);
 			}
+			setup?.Invoke(script);
 		});
 		Application.LoadLevel(LevelScene.Name);
 		EngineHost.RunFrames(1);
@@ -418,6 +419,18 @@ public class BossesTwoTests
 		Assert.InRange(Time.time - slow, 1.9f, 2.1f);
 		Assert.True(RunUntil(() => LevelManager.instance.hasStarted, 6));
 		Assert.True(intro.flare.brightness > 50 && UIStack.instance.currentUI == null && Time.timeScale == 1);
+	}
+
+	[Fact]
+	public void GyrocopterIntroWithoutTheFocusAndFinalCamerasStartsTheLevel()
+	{
+		GyrocopterStart intro = LoadGyroScene<GyrocopterStart>(3, i => i.focusCamera = i.michaelBayCamera = null);
+		for (int step = 0; step < 4; step++)
+		{
+			intro.Step();
+			EngineHost.RunFrames(2);
+		}
+		Assert.True(RunUntil(() => LevelManager.instance.hasStarted, 20));
 	}
 
 	[Fact]
