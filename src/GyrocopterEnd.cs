@@ -107,7 +107,10 @@ public class GyrocopterEnd : MonoBehaviour
 			waterExplosion.transform.position = gyrocopter.transform.position;
 		}
 		yield return new WaitForSeconds(0.5f);
-		Destroy(cameraToSwitchTo.GetComponent<LookAtTarget>());
+		if (cameraToSwitchTo != null)
+		{
+			Destroy(cameraToSwitchTo.GetComponent<LookAtTarget>());
+		}
 		gyrocopter.gameObject.SetActive(false);
 		yield return new WaitForSeconds(5.0f);
   		LevelManager.instance.EndLevel(true);

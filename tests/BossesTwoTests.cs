@@ -448,22 +448,27 @@ public class BossesTwoTests
 		Assert.Equal(new Vector3(-20, 5, 0), gyro.transform.position);
 	}
 
+	static void Fireworks()
+	{
+		GameObject prefab = PiecePrefab<FireworksPiece>("Fireworks");
+		prefab.GetComponent<FireworksPiece>().fireworkPrefab = EngineHost.CreatePrefab("Firework");
+		prefab.GetComponent<FireworksPiece>().fireworkPrefab.AddComponent<Firework>();
+		for (int x = 2; x < 5; x++)
+		{
+			Creator.CreatePieceAt(x, 2, Piece.PieceType.Fireworks, (Piece.PieceItem)x, prefab);
+		}
+	}
+
 	[Fact]
 	public void FireworksKillTheGyrocopterWhichSpinsAwayExplodesAndEndsTheLevelWon()
 	{
 		GyrocopterEnd end = LoadGyroScene<GyrocopterEnd>(3);
 		gyro.agent.Play();
-		GameObject prefab = PiecePrefab<FireworksPiece>("Fireworks");
-		prefab.GetComponent<FireworksPiece>().fireworkPrefab = EngineHost.CreatePrefab("Firework");
-		prefab.GetComponent<FireworksPiece>().fireworkPrefab.AddComponent<Firework>();
 		UIStack.instance.PushUI(screen);
 		Camera main = Camera.main;
 		bool? won = null;
 		LevelManager.instance.gameResultListeners += victory => won = victory;
-		for (int x = 2; x < 5; x++)
-		{
-			Creator.CreatePieceAt(x, 2, Piece.PieceType.Fireworks, (Piece.PieceItem)x, prefab);
-		}
+		Fireworks();
 		Assert.True(RunUntil(() => gyro.damageable.isDead, 3));
 		Assert.True(end.cameraToSwitchTo.gameObject.activeSelf && !main.gameObject.activeSelf && end.skipUIToActivate.activeSelf);
 		Assert.Null(UIStack.instance.currentUI);
@@ -479,5 +484,16 @@ public class BossesTwoTests
 		Assert.Null(won);
 		EngineHost.RunSeconds(0.2f);
 		Assert.True(won);
+	}
+
+	[Fact]
+	public void WithoutAnEndCameraTheGyrocopterDeathStillEndsTheLevelWon()
+	{
+		LoadGyroScene<GyrocopterEnd>(3, end => end.cameraToSwitchTo = null);
+		gyro.agent.Play();
+		bool? won = null;
+		LevelManager.instance.gameResultListeners += victory => won = victory;
+		Fireworks();
+		Assert.True(RunUntil(() => won == true, 20));
 	}
 }
