@@ -65,7 +65,6 @@ public class TwinFireball : MonoBehaviour
         }
 
         PieceTile targetTile = panel.GetTileFromPosition(startingTile, (int)shotDirection.x, (int)shotDirection.z);
-        moveController.targetTile = targetTile;
         if (startingTile != null)
         {
             transform.position = startingTile.transform.position;
@@ -90,6 +89,7 @@ public class TwinFireball : MonoBehaviour
             targetTile = panel.GetTileFromPosition(startingTile, (int)shotDirection.x, (int)shotDirection.z);
         }
 
+        moveController.targetTile = targetTile;
         direction = DirectionToMove(shotDirection, targetTile);
         moveController.Displace(direction);
         moveController.Resume();
