@@ -173,7 +173,8 @@ public class TwinsController : MonoBehaviour {
 				if (pieces.Count < numberOfPiecesPerCombo)
 					return;
 
-				// to consider a combo valid, it should all be on the correct place
+				// to consider a combo valid, numberOfPiecesPerCombo of its pieces should be on the correct place
+				int offMarks = 0;
 				for (int i = 0; i < pieces.Count; ++i) {
 					var tile = pieces [i].tile;
 					var valid = false;
@@ -183,7 +184,7 @@ public class TwinsController : MonoBehaviour {
 							break;
 						}
 					}
-					if (!valid && pieces.Count - i <= numberOfPiecesPerCombo) {
+					if (!valid && ++offMarks > pieces.Count - numberOfPiecesPerCombo) {
 						return;
 					}
 				}

@@ -303,7 +303,7 @@ public class BossesTwoTests
 	}
 
 	[Fact]
-	public void TwinsLoseNoLifeToACombofThreeWithOnePieceOffTheMarks()
+	public void TwinsLoseALifeOnlyToAComboWithThreePiecesOnTheMarks()
 	{
 		TwinsController twins = LoadTwinsScene(2);
 		LevelManager.instance.StartLevel();
@@ -315,6 +315,14 @@ public class BossesTwoTests
 		EngineHost.RunSeconds(2);
 		Assert.True(middle.performingCombo);
 		Assert.Equal(2, twins.damageable.currentLifes);
+
+		// Four in a row on the marks and one past them: a hit, whichever end the extra piece is at.
+		EngineHost.RunSeconds(2);
+		for (int i = 0; i < 4; i++)
+		{
+			Magic(marks[0].x + i * dx, marks[0].y + i * dy, (Piece.PieceItem)i);
+		}
+		Assert.True(RunUntil(() => twins.damageable.currentLifes == 1, 2), LevelScene.BoardView(Panel));
 	}
 
 	static AnimationCurve Line(float from, float to) { return new AnimationCurve(new Keyframe(0, from, to - from, to - from), new Keyframe(1, to, to - from, to - from)); }
