@@ -292,16 +292,18 @@ public class BossesTwoTests
 		Assert.True(RunUntil(() => caster.state != global::Twin.State.Magic, 1));
 		Assert.True(sun.intensity == 1 && helper.state != global::Twin.State.Support && glow.light.intensity < 0.01f);
 
+		caster.castFireBalls = false;
 		InputHost.SetAxis(0, InputMappings.Horizontal, 1);
 		EngineHost.RunSeconds(0.2f);
 		InputHost.SetAxis(0, InputMappings.Horizontal, 0);
-		Assert.True(player.tile.isPeripheralTile && caster.state == global::Twin.State.ThrowingBall);
-		Assert.Equal(2, Object.FindObjectsOfType<TwinFireball>().Length);
-		Assert.True(RunUntil(() => Array.IndexOf(Panel.GetCorners(), player.tile) >= 0, 2));
+		Assert.True(player.tile.isPeripheralTile && helper.state == global::Twin.State.ThrowingBall);
+		Assert.Single(Object.FindObjectsOfType<TwinFireball>());
+		Assert.True(RunUntil(() => Array.IndexOf(Panel.GetCorners(), player.tile) >= 0, 4));
+		Assert.NotEqual(global::Twin.State.ThrowingBall, caster.state); // it throws none and goes on idling and moving
 	}
 
 	[Fact]
-	public void TwinsLoseNoLifeToACombofThreeWithOnePieceOffTheMarks()
+	public void TwinsLoseALifeOnlyToAComboWithThreePiecesOnTheMarks()
 	{
 		TwinsController twins = LoadTwinsScene(2);
 		LevelManager.instance.StartLevel();
@@ -313,6 +315,14 @@ public class BossesTwoTests
 		EngineHost.RunSeconds(2);
 		Assert.True(middle.performingCombo);
 		Assert.Equal(2, twins.damageable.currentLifes);
+
+		// Four in a row on the marks and one past them: a hit, whichever end the extra piece is at.
+		EngineHost.RunSeconds(2);
+		for (int i = 0; i < 4; i++)
+		{
+			Magic(marks[0].x + i * dx, marks[0].y + i * dy, (Piece.PieceItem)i);
+		}
+		Assert.True(RunUntil(() => twins.damageable.currentLifes == 1, 2), LevelScene.BoardView(Panel));
 	}
 
 	static AnimationCurve Line(float from, float to) { return new AnimationCurve(new Keyframe(0, from, to - from, to - from), new Keyframe(1, to, to - from, to - from)); }
@@ -328,7 +338,7 @@ public class BossesTwoTests
 	GameObject screen;
 
 	// The level scene with the gyrocopter, its seek algorithm, a UI stack and the intro or the end.
-	T LoadGyroScene<T>(int lifes) where T : MonoBehaviour
+	T LoadGyroScene<T>(int lifes, Action<T> setup = null) where T : MonoBehaviour
 	{
 		T script = null;
 		screen = EngineHost.CreatePrefab("Screen");
@@ -384,6 +394,7 @@ public class BossesTwoTests
 				end.skipUIToActivate = Child(root, "SkipUI");
 				end.skipUIToActivate.SetActive(false);
 			}
+			setup?.Invoke(script);
 		});
 		Application.LoadLevel(LevelScene.Name);
 		EngineHost.RunFrames(1);
@@ -419,6 +430,18 @@ public class BossesTwoTests
 	}
 
 	[Fact]
+	public void GyrocopterIntroWithoutTheFocusAndFinalCamerasStartsTheLevel()
+	{
+		GyrocopterStart intro = LoadGyroScene<GyrocopterStart>(3, i => i.focusCamera = i.michaelBayCamera = null);
+		for (int step = 0; step < 4; step++)
+		{
+			intro.Step();
+			EngineHost.RunFrames(2);
+		}
+		Assert.True(RunUntil(() => LevelManager.instance.hasStarted, 20));
+	}
+
+	[Fact]
 	public void ASecondKeyPressEndsTheGyrocopterIntro()
 	{
 		GyrocopterStart intro = LoadGyroScene<GyrocopterStart>(3);
@@ -433,22 +456,27 @@ public class BossesTwoTests
 		Assert.Equal(new Vector3(-20, 5, 0), gyro.transform.position);
 	}
 
+	static void Fireworks()
+	{
+		GameObject prefab = PiecePrefab<FireworksPiece>("Fireworks");
+		prefab.GetComponent<FireworksPiece>().fireworkPrefab = EngineHost.CreatePrefab("Firework");
+		prefab.GetComponent<FireworksPiece>().fireworkPrefab.AddComponent<Firework>();
+		for (int x = 2; x < 5; x++)
+		{
+			Creator.CreatePieceAt(x, 2, Piece.PieceType.Fireworks, (Piece.PieceItem)x, prefab);
+		}
+	}
+
 	[Fact]
 	public void FireworksKillTheGyrocopterWhichSpinsAwayExplodesAndEndsTheLevelWon()
 	{
 		GyrocopterEnd end = LoadGyroScene<GyrocopterEnd>(3);
 		gyro.agent.Play();
-		GameObject prefab = PiecePrefab<FireworksPiece>("Fireworks");
-		prefab.GetComponent<FireworksPiece>().fireworkPrefab = EngineHost.CreatePrefab("Firework");
-		prefab.GetComponent<FireworksPiece>().fireworkPrefab.AddComponent<Firework>();
 		UIStack.instance.PushUI(screen);
 		Camera main = Camera.main;
 		bool? won = null;
 		LevelManager.instance.gameResultListeners += victory => won = victory;
-		for (int x = 2; x < 5; x++)
-		{
-			Creator.CreatePieceAt(x, 2, Piece.PieceType.Fireworks, (Piece.PieceItem)x, prefab);
-		}
+		Fireworks();
 		Assert.True(RunUntil(() => gyro.damageable.isDead, 3));
 		Assert.True(end.cameraToSwitchTo.gameObject.activeSelf && !main.gameObject.activeSelf && end.skipUIToActivate.activeSelf);
 		Assert.Null(UIStack.instance.currentUI);
@@ -464,5 +492,16 @@ public class BossesTwoTests
 		Assert.Null(won);
 		EngineHost.RunSeconds(0.2f);
 		Assert.True(won);
+	}
+
+	[Fact]
+	public void WithoutAnEndCameraTheGyrocopterDeathStillEndsTheLevelWon()
+	{
+		LoadGyroScene<GyrocopterEnd>(3, end => end.cameraToSwitchTo = null);
+		gyro.agent.Play();
+		bool? won = null;
+		LevelManager.instance.gameResultListeners += victory => won = victory;
+		Fireworks();
+		Assert.True(RunUntil(() => won == true, 20));
 	}
 }
