@@ -17,7 +17,7 @@ public class AdjustControlsParentUI : MonoBehaviour
 	// Controls enabled. Initialize UI
 	void OnEnable()
 	{
-		GameObject mapperObject = GameObjectUtils.Instantiate(controlMapperPrefab.gameObject) as GameObject;
+		GameObject mapperObject = GameObjectUtils.Instantiate(controlMapperPrefab.gameObject);
 		controlMapper = mapperObject.GetComponent<ControlMapper>();
 		if(controlMapper != null)
 		{
