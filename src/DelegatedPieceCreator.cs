@@ -46,10 +46,9 @@ public class DelegatedPieceCreator : PieceCreator {
 		piece.transform.position = pos;
 		
 		// after that, rotate
-		var defType = type;
 		piece.transform.rotation = panel.transform.rotation;
 		// for all items but bombs and gems, create a random rotation around its normal
-		if (defType != Piece.PieceType.Water && defType != Piece.PieceType.Gem) {
+		if (type != Piece.PieceType.Water && type != Piece.PieceType.Gem) {
 			piece.transform.Rotate (panel.transform.up, 90 * Random.Range (0, 4));
 		}
 
@@ -64,7 +63,7 @@ public class DelegatedPieceCreator : PieceCreator {
 			}
 			
 			// and also set item type accordingly
-			p.type = defType;
+			p.type = type;
 			p.item = item;
 		}
 		
