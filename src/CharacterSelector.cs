@@ -114,8 +114,8 @@ public class CharacterSelector : MonoBehaviour {
         bool allSelected = true;
 
         for(int i = 0; i < characterSelectors.Count; i++){
-            CharacterSelectionInfo info2 = characterSelectors[i].selectorInfo;
-            if(!info2.selected){
+            CharacterSelectionInfo selectionInfo = characterSelectors[i].selectorInfo;
+            if(!selectionInfo.selected){
                 allSelected = false;
             }
         }
@@ -143,8 +143,8 @@ public class CharacterSelector : MonoBehaviour {
         bool allDeselected = true;
 
         for(int i = 0; i < characterSelectors.Count; i++){
-            CharacterSelectionInfo info2 = characterSelectors[i].selectorInfo;
-            if(info2.selectionEnabled){
+            CharacterSelectionInfo selectionInfo = characterSelectors[i].selectorInfo;
+            if(selectionInfo.selectionEnabled){
                 allDeselected = false;
             }
         }
