@@ -39,42 +39,42 @@ public class DelegatedPieceCreator : PieceCreator {
 		}
 
 		// create it
-		var piece = GameObjectUtils.Instantiate (prefabToClone, true);
+		var pieceObject = GameObjectUtils.Instantiate (prefabToClone, true);
 
 		var pos = tile.transform.position;
 		pos.y += initialHeight;
-		piece.transform.position = pos;
+		pieceObject.transform.position = pos;
 		
 		// after that, rotate
-		piece.transform.rotation = panel.transform.rotation;
+		pieceObject.transform.rotation = panel.transform.rotation;
 		// for all items but bombs and gems, create a random rotation around its normal
 		if (type != Piece.PieceType.Water && type != Piece.PieceType.Gem) {
-			piece.transform.Rotate (panel.transform.up, 90 * Random.Range (0, 4));
+			pieceObject.transform.Rotate (panel.transform.up, 90 * Random.Range (0, 4));
 		}
 
 		// set item type
-		var p = piece.GetComponent<Piece> ();
-		if (p != null) {
+		var piece = pieceObject.GetComponent<Piece> ();
+		if (piece != null) {
 			// check if need to activate dropper
-			var dropper = p.gameObject.GetComponentInChildren<ObjectDropper> ();
+			var dropper = piece.gameObject.GetComponentInChildren<ObjectDropper> ();
 			if (dropper != null) {
 				dropper.enabled = true;
 				dropper.targetTile = tile;
 			}
 			
 			// and also set item type accordingly
-			p.type = type;
-			p.item = item;
+			piece.type = type;
+			piece.item = item;
 		}
 		
 		// set the controller's panel
-		MoveController moveController = p.GetComponent<MoveController> ();
+		MoveController moveController = piece.GetComponent<MoveController> ();
 		if (moveController != null) {
 			moveController.panel = panel;
 		}
 
 		++piecesCreatedBefore;
 
-		return p;
+		return piece;
 	}
 }
