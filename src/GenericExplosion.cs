@@ -57,7 +57,7 @@ public class GenericExplosion : MonoBehaviour {
     }
 
 	public void ExplodeContinuously (Vector3 position, Vector3 threshold, float seconds = 3.0f, float timeBetweenExplosions = 0.7f) {
-        GameObject newExplosion = GameObject.Instantiate(this.gameObject) as GameObject;
+        GameObject newExplosion = GameObject.Instantiate(this.gameObject);
 
         GenericExplosion genericExplosion = newExplosion.GetComponent<GenericExplosion>();
         genericExplosion.rootExplosion = true;
