@@ -27,9 +27,8 @@ public class HighscoreUI : MonoBehaviour {
 				// Shown as minutes and seconds, e.g. 125 becomes 02:05.
 				if(scoreAsTime)
 				{
-					float score  = value.score;
 					int minutes = Mathf.FloorToInt(value.score / 60f);
-					scoreLabel.text = string.Format("{0:00}:{1:00}", minutes, (int)(score - minutes * 60));
+					scoreLabel.text = string.Format("{0:00}:{1:00}", minutes, (int)(value.score - minutes * 60));
 				}
 				else
 				{
