@@ -126,7 +126,7 @@ public class InputsControllerForPlayer : MonoBehaviour {
             
             int availableControllers = ControllersAvailableForPlayer(player);
             
-            controllerTypeSelector.numberOfOptions = (int)(1 + availableControllers);
+            controllerTypeSelector.numberOfOptions = 1 + availableControllers;
             
             controllerTypeSelector.currentIndex = controllerTypeSavedForPlayer;
             controllerTypeSelector.userInput = UserInputManager.instance.DefaultUIUserInput();
