@@ -239,9 +239,7 @@ public class InputsControllerForPlayer : MonoBehaviour {
     }
 
     protected void OnControllerTypeChanged(UIOptionsSelector selector, int current) {
-        int currentOption = current;
-        
-        controllerType = currentOption == 0 ? Rewired.ControllerType.Keyboard : Rewired.ControllerType.Joystick;
+        controllerType = current == 0 ? Rewired.ControllerType.Keyboard : Rewired.ControllerType.Joystick;
         
         SaveControllerForPlayer();
         
