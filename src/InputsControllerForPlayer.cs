@@ -172,7 +172,7 @@ public class InputsControllerForPlayer : MonoBehaviour {
     }
 
     protected void UpdateGridValues(UIGrid grid) {
-        IEnumerable<Rewired.InputAction> actionsInCategory = Rewired.ReInput.mapping.UserAssignableActionsInCategory(0, true);
+        IEnumerable<Rewired.InputAction> actionsInCategory = Rewired.ReInput.mapping.UserAssignableActionsInCategory(InputMappings.CategoryInGame, true);
         foreach (Rewired.InputAction action in actionsInCategory) {
             if (action.type == Rewired.InputActionType.Axis) {
                 CreateInputForAxis(player, action, grid, controllerType);
