@@ -3,9 +3,9 @@ using System.Xml;
 
 public class LevelInfo : UnityEngine.MonoBehaviour
 {
-	[UnityEngine.RangeAttribute(0.0F, 1.0F)]
+	[UnityEngine.Range(0.0F, 1.0F)]
 	public float changeWeatherProbability;
-	[UnityEngine.RangeAttribute(0.0F, 1.0F)]
+	[UnityEngine.Range(0.0F, 1.0F)]
 	public float rainAmount;
 	public float timeDifference;
 	public LevelRequisites requisites;
