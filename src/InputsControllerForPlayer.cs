@@ -126,7 +126,7 @@ public class InputsControllerForPlayer : MonoBehaviour {
             
             int availableControllers = ControllersAvailableForPlayer(player);
             
-            controllerTypeSelector.numberOfOptions = (int)(1 + availableControllers);
+            controllerTypeSelector.numberOfOptions = 1 + availableControllers;
             
             controllerTypeSelector.currentIndex = controllerTypeSavedForPlayer;
             controllerTypeSelector.userInput = UserInputManager.instance.DefaultUIUserInput();
@@ -172,7 +172,7 @@ public class InputsControllerForPlayer : MonoBehaviour {
     }
 
     protected void UpdateGridValues(UIGrid grid) {
-        IEnumerable<Rewired.InputAction> actionsInCategory = Rewired.ReInput.mapping.UserAssignableActionsInCategory(0, true);
+        IEnumerable<Rewired.InputAction> actionsInCategory = Rewired.ReInput.mapping.UserAssignableActionsInCategory(InputMappings.CategoryInGame, true);
         foreach (Rewired.InputAction action in actionsInCategory) {
             if (action.type == Rewired.InputActionType.Axis) {
                 CreateInputForAxis(player, action, grid, controllerType);
@@ -239,9 +239,7 @@ public class InputsControllerForPlayer : MonoBehaviour {
     }
 
     protected void OnControllerTypeChanged(UIOptionsSelector selector, int current) {
-        int currentOption = current;
-        
-        controllerType = currentOption == 0 ? Rewired.ControllerType.Keyboard : Rewired.ControllerType.Joystick;
+        controllerType = current == 0 ? Rewired.ControllerType.Keyboard : Rewired.ControllerType.Joystick;
         
         SaveControllerForPlayer();
         
