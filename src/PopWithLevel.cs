@@ -39,7 +39,7 @@ public class PopWithLevel : MonoBehaviour
 		
 		float totalDelay = (totalDistance / ((metersPerLevel * level) + initialOffset)) * delayPerMeter;
 		
-		GameObject newPop = GameObjectUtils.Instantiate(popPrefab) as GameObject;
+		GameObject newPop = GameObjectUtils.Instantiate(popPrefab);
 		PopObject pop = newPop.GetComponent<PopObject>();
 		pop.Pop(objectToPop, totalDelay);
 	}
