@@ -126,7 +126,7 @@ public class PlayerActionManager : MonoBehaviour
 		}
 		moveController.panel = panel;
 
-		GameObject marker = Instantiate(NextTileMarkerPrefab) as GameObject;
+		GameObject marker = Instantiate(NextTileMarkerPrefab);
 		marker.transform.position = gameObject.transform.position;
 		moveController.nextTileMarker = marker.GetComponent<NextTileMarker>();
 		moveController.nextTileMarker.Initialize(panel);
