@@ -463,10 +463,10 @@ public class PiecesPanel : MonoBehaviour
 
         }
 
-        PieceTile destroyed_target_array = controller.targetTile;
-        if (destroyed_target_array != null)
+        PieceTile targetTile = controller.targetTile;
+        if (targetTile != null)
         {
-            int tileIdx = destroyed_target_array.x * rows + destroyed_target_array.y;
+            int tileIdx = targetTile.x * rows + targetTile.y;
 
             if (tileIdx < controllersTargetTiles.Length)
             {
@@ -503,13 +503,13 @@ public class PiecesPanel : MonoBehaviour
         }
 
         // Add controller to new target tile
-        PieceTile target_array = controller.targetTile;
+        PieceTile targetTile = controller.targetTile;
 
-        controllersToTargets[controller] = target_array;
+        controllersToTargets[controller] = targetTile;
 
-        if (target_array != null)
+        if (targetTile != null)
         {
-            lastTileIdx = target_array.x * rows + target_array.y;
+            lastTileIdx = targetTile.x * rows + targetTile.y;
             if (lastTileIdx < controllersTargetTiles.Length)
             {
                 controllersTargetTiles[lastTileIdx] = controller;
