@@ -556,8 +556,7 @@ public class PiecesPanel : MonoBehaviour
 
         if (idx < controllersTargetTiles.Length)
         {
-            MoveController controller = controllersTargetTiles[idx];
-            return controller;
+            return controllersTargetTiles[idx];
         }
 
         return null;
