@@ -3,7 +3,7 @@ using System.Collections;
 
 public class PowerUp_Dynamite : PowerUp
 {
-	public delegate void OnDynamiteExploded(PowerUp_Dynamite hammer, Collider[] targets, int numberOfPieces);
+	public delegate void OnDynamiteExploded(PowerUp_Dynamite dynamite, Collider[] targets, int numberOfPieces);
 
 	public static OnDynamiteExploded explodeListeners = null;
 
@@ -27,17 +27,17 @@ public class PowerUp_Dynamite : PowerUp
 	protected override void CopyToPowerUp(PowerUp powerUp)
 	{
 		base.CopyToPowerUp(powerUp);
-		PowerUp_Dynamite hammer = powerUp as PowerUp_Dynamite;
-		if (hammer != null)
+		PowerUp_Dynamite dynamite = powerUp as PowerUp_Dynamite;
+		if (dynamite != null)
 		{
-			hammer.dynamitePrefab = dynamitePrefab;
-			hammer.piecesLayer.value =  piecesLayer.value;
-			hammer.secondsToExplode = secondsToExplode;
-			hammer.explosionRadius = explosionRadius;
-			hammer.cameraShakeIntensity = cameraShakeIntensity;
-			hammer.fuseClip = fuseClip;
-			hammer.explosionClip = explosionClip;
-			hammer.audioMixerGroup = audioMixerGroup;
+			dynamite.dynamitePrefab = dynamitePrefab;
+			dynamite.piecesLayer.value =  piecesLayer.value;
+			dynamite.secondsToExplode = secondsToExplode;
+			dynamite.explosionRadius = explosionRadius;
+			dynamite.cameraShakeIntensity = cameraShakeIntensity;
+			dynamite.fuseClip = fuseClip;
+			dynamite.explosionClip = explosionClip;
+			dynamite.audioMixerGroup = audioMixerGroup;
 		}
 	}
 	protected override PowerUp AssignCopyToObject(GameObject parentObject, PlayerActionManager player_)
