@@ -82,13 +82,13 @@ public class PowerUp_Hammer : PowerUp
 		{
 			return null;
 		}
-		PowerUp_Hammer sword = parentObject.AddComponent<PowerUp_Hammer>();
-		CopyToPowerUp(sword);
+		PowerUp_Hammer hammer = parentObject.AddComponent<PowerUp_Hammer>();
+		CopyToPowerUp(hammer);
 		if (player_ != null)
 		{
-			player_.powerUp = sword;
+			player_.powerUp = hammer;
 		}
-		return sword;
+		return hammer;
 	}
 
 	/// <summary>
@@ -98,15 +98,15 @@ public class PowerUp_Hammer : PowerUp
 	override protected void CopyToPowerUp(PowerUp powerUp)
 	{
 		base.CopyToPowerUp(powerUp);
-		PowerUp_Hammer sword = powerUp as PowerUp_Hammer;
-		if (sword != null)
+		PowerUp_Hammer hammer = powerUp as PowerUp_Hammer;
+		if (hammer != null)
 		{
-			sword.pickedUp = pickedUp;
-			sword.hammerPrefab = hammerPrefab;
-			sword.rangeDetector = rangeDetector;
-			sword.hitClip = hitClip;
-			sword.attackClip = attackClip;
-			sword.audioMixerGroup = audioMixerGroup;
+			hammer.pickedUp = pickedUp;
+			hammer.hammerPrefab = hammerPrefab;
+			hammer.rangeDetector = rangeDetector;
+			hammer.hitClip = hitClip;
+			hammer.attackClip = attackClip;
+			hammer.audioMixerGroup = audioMixerGroup;
 		}
 	}
 
