@@ -98,8 +98,7 @@ public class RequisiteFeedbackUI : MonoBehaviour
 		}
 		set
 		{
-			Vector3 nNpos = Camera.main.WorldToViewportPoint(value);
-			agent.velocity = nNpos;
+			agent.velocity = Camera.main.WorldToViewportPoint(value);
 		}
 	}
 
