@@ -161,7 +161,7 @@ public class Piece : MonoBehaviour
 	//-----------------------------------------------------
 
 	protected virtual ComboResult InternalCheckComboWithPiece( Piece piece, ComboResult startingCombo = ComboResult.All, bool allowBounce = false ) {
-		if ( startingCombo == 0 ) {
+		if ( startingCombo == ComboResult.None ) {
 			return ComboResult.None;
 		}
 		ComboResult result = ComboResult.None;
