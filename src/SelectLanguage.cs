@@ -13,7 +13,7 @@ public class SelectLanguage : MonoBehaviour {
     }
 
     public void CycleLanguage() {
-        language = (Languages)(((int)language + 1) % 5);
+        language = (Languages)(((int)language + 1) % (int)Languages.Last);
         Localization.language = language.ToString();
     }
 }
