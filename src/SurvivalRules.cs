@@ -142,7 +142,7 @@ public class SurvivalRules : MonoBehaviour
 		LevelManager lm = LevelManager.instance;
 		HashSet<Piece.PieceItem> pias = new HashSet<Piece.PieceItem>(lm.pieceItemsAvailable);
 		itemsLeft.Clear();
-		for (int i = 0; i < 7; ++i)
+		for (int i = 0; i < (int)Piece.PieceItem.Last; ++i)
 		{
 			if (pias.Contains((Piece.PieceItem)i))
 			{
@@ -153,7 +153,7 @@ public class SurvivalRules : MonoBehaviour
 
 		HashSet<Piece.PieceType> pts = new HashSet<Piece.PieceType>(lm.pieceTypesAvailable);
 		typesLeft.Clear();
-		for (int i = 0; i < 7; ++i)
+		for (int i = 0; i < (int)Piece.PieceType.Last; ++i)
 		{
 			if (pts.Contains((Piece.PieceType)i))
 			{
