@@ -10,9 +10,9 @@ public class SteeringAgent2D : SteeringAgent {
 		if(steeringAlgorithm == null)
 			return Vector3.zero;
 		
-		Vector3 position = steeringAlgorithm.LinearSteering2D(this);
-		position.z = 0;
-		return position;
+		Vector3 steering = steeringAlgorithm.LinearSteering2D(this);
+		steering.z = 0;
+		return steering;
 	}
 	
 	protected override void FaceDirection ()
