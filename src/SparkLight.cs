@@ -7,16 +7,16 @@ public class SparkLight : MonoBehaviour
     
     public AnimationCurve currentCurve = new AnimationCurve( new Keyframe( 0, 0.8f, 0, 1 ), new Keyframe( 0.5f, 1 , 1, 1 ), new Keyframe( 1, 0.8f, 1, 0 ) );
 	
-	protected float initialIntensity;
+	protected float initialRange;
 	
 	void Start () 
 	{
 		currentCurve.postWrapMode = WrapMode.Loop;
-		initialIntensity = lightToSpark.range;
+		initialRange = lightToSpark.range;
 	}
 	
 	void Update () 
 	{
-		lightToSpark.range = initialIntensity * currentCurve.Evaluate( Time.timeSinceLevelLoad * 1f / duration);
+		lightToSpark.range = initialRange * currentCurve.Evaluate( Time.timeSinceLevelLoad * 1f / duration);
 	}
 }
