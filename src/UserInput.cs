@@ -146,11 +146,11 @@ public class UserInput : MonoBehaviour
 			directionalInput = new Vector3(directionalInput.x, 0, 0);
 		}
 
-		Directions flips = DirectionUtilities.VectorToDirectionStrict(mDirectionalInput, 0f);
+		Directions direction = DirectionUtilities.VectorToDirectionStrict(mDirectionalInput, 0f);
 
 		if (joystickListeners != null)
 		{
-			joystickListeners(flips, directionalInput, useUIControls);
+			joystickListeners(direction, directionalInput, useUIControls);
 		}
 
 		CheckInputs(useUIControls || forceUIOnly ? uiActions : actions);
