@@ -132,7 +132,7 @@ public class VersusRules : MonoBehaviour, VersusRequisitesInterface {
 		
 		HashSet<Piece.PieceItem> itemsSet = new HashSet<Piece.PieceItem>();
 		
-		int maxItems = 7;
+		int maxItems = (int)Piece.PieceItem.Last;
 		while(itemsSet.Count < pieceItemsAvailable && itemsSet.Count < maxItems) {
 			Piece.PieceItem newItem = (Piece.PieceItem)Random.Range(0, maxItems);
 			if(itemsSet.Contains(newItem)) {
@@ -147,7 +147,7 @@ public class VersusRules : MonoBehaviour, VersusRequisitesInterface {
 		
 		HashSet<Piece.PieceType> typesSet = new HashSet<Piece.PieceType>();
 		
-		int maxTypes = 7;
+		int maxTypes = (int)Piece.PieceType.Last;
 		while(typesSet.Count < pieceTypesAvailable && typesSet.Count < maxTypes) {
 			Piece.PieceType newType = (Piece.PieceType)Random.Range(0, maxTypes);
 			if(typesSet.Contains(newType)) {
