@@ -33,12 +33,12 @@ public class UnlockNextLevel : MonoBehaviour
 	
 	public void UnlockCurrent()
 	{
-		int nextLevel = Application.loadedLevel;
-		if(nextLevel > Application.levelCount) return;
+		int currentLevel = Application.loadedLevel;
+		if(currentLevel > Application.levelCount) return;
 		
 		int lastDonePlayerPreferences = PlayerPrefs.GetInt("MaxUnlockedLevel", -1);
 		
-		PlayerPrefs.SetInt("MaxUnlockedLevel", Mathf.Max(lastDonePlayerPreferences, nextLevel)); 	
+		PlayerPrefs.SetInt("MaxUnlockedLevel", Mathf.Max(lastDonePlayerPreferences, currentLevel)); 	
 	}
 	
 	public void UnlockNext(bool skipOne)
