@@ -36,14 +36,14 @@ public class TutorialTests
 
 	internal static (PiecesPanel panel, LevelManager level) Board(GameObject root)
 	{
-		EngineHost.SetLayer(8, "Tiles");
+		EngineHost.SetLayer(LevelScene.TileLayer, "Tiles");
 		GameObject piece = EngineHost.CreatePrefab("Piece");
 		piece.AddComponent<MoveController>();
 		piece.AddComponent<Piece>();
 		piece.AddComponent<ObjectDropper>();
 		PiecesPanel panel = Add<PiecesPanel>(root, "Board");
 		panel.rows = panel.columns = 3;
-		panel.tileLayer = 1 << 8;
+		panel.tileLayer = 1 << LevelScene.TileLayer;
 		panel.tileAutoMapper = panel.gameObject.AddComponent<TileAutoMapper>();
 		panel.borderAutoMapper = panel.gameObject.AddComponent<BorderTileAutoMapper>();
 		Add<PanelValidator>(root, "Validator").piecesPanel = panel;
