@@ -19,7 +19,7 @@ public class MenuTests
 	internal static UserInputManager Inputs(bool run = true)
 	{
 		for (int a = 0; a <= 11; a++)
-			InputHost.RegisterAction(a, ((ActionKeys)a).ToString(), a < 2 || a == 8 || a == 9 ? InputActionType.Axis : InputActionType.Button, a < 5, a < 8 ? 0 : 1);
+			InputHost.RegisterAction(a, ((ActionKeys)a).ToString(), a < 2 || a == InputMappings.Horizontal_UI || a == InputMappings.Vertical_UI ? InputActionType.Axis : InputActionType.Button, a < 5, a < 8 ? InputMappings.CategoryInGame : InputMappings.CategoryUI);
 		GameObject go = Go(null, "Input");
 		go.SetActive(false);
 		UserInputManager m = go.AddComponent<UserInputManager>();
@@ -93,11 +93,11 @@ public class MenuTests
 
 	internal static void Move(int player, float x, float z, int frames = 1)
 	{
-		InputHost.SetAxis(player, 8, x);
-		InputHost.SetAxis(player, 9, z);
+		InputHost.SetAxis(player, InputMappings.Horizontal_UI, x);
+		InputHost.SetAxis(player, InputMappings.Vertical_UI, z);
 		RunFrames(frames);
-		InputHost.SetAxis(player, 8, 0);
-		InputHost.SetAxis(player, 9, 0);
+		InputHost.SetAxis(player, InputMappings.Horizontal_UI, 0);
+		InputHost.SetAxis(player, InputMappings.Vertical_UI, 0);
 		RunFrames(1);
 	}
 
