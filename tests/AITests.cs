@@ -13,7 +13,7 @@ public class AITests
 		EngineHost.SetLayer(8, "PathPreprocessor");
 	}
 
-	Dictionary<string, AIGraphNode> n = new Dictionary<string, AIGraphNode>();
+	Dictionary<string, AIGraphNode> node = new Dictionary<string, AIGraphNode>();
 	Dictionary<string, AIGraphConnection> link = new Dictionary<string, AIGraphConnection>();
 
 	// Nodes "S:0,0 A:1,2" under a Graph; links "SA" as connections from the first node (a) to the second (b), listed by both.
@@ -28,14 +28,14 @@ public class AITests
 			GameObject g = new GameObject(p[0]);
 			g.transform.parent = root.transform;
 			g.transform.position = new Vector3(float.Parse(p[1]), float.Parse(p[2]), 0);
-			n[p[0]] = g.AddComponent<AIGraphNode>();
+			node[p[0]] = g.AddComponent<AIGraphNode>();
 		}
 		foreach (string s in links.Split(' '))
 		{
 			AIGraphConnection c = link[s] = new GameObject(s).AddComponent<AIGraphConnection>();
 			c.transform.parent = root.transform;
-			c._a = n[s.Substring(0, 1)];
-			c._b = n[s.Substring(1)];
+			c._a = node[s.Substring(0, 1)];
+			c._b = node[s.Substring(1)];
 			c._a.neighbours.Add(c);
 			c._b.neighbours.Add(c);
 		}
@@ -56,7 +56,7 @@ public class AITests
 
 	string Names(List<Vector3> path)
 	{
-		return string.Join(" ", path.Select(p => n.First(kv => kv.Value.position == p).Key));
+		return string.Join(" ", path.Select(p => node.First(kv => kv.Value.position == p).Key));
 	}
 
 	static GameObject Wall(Vector3 at)
@@ -106,7 +106,7 @@ public class AITests
 	{
 		Build("S:0,0 P:5,0 C:5,3 X:9,0 Y:5,-6 Z:0,10 E:10,0", "SP CS SY SZ PX XC EX YE");
 		link["PX"].enabled = false;
-		List<Vector3> path = Path(n["S"], n["E"], out int disabled, out int invalid);
+		List<Vector3> path = Path(node["S"], node["E"], out int disabled, out int invalid);
 		Assert.Equal("C X E", Names(path));
 		Assert.Equal(0, disabled);
 		Assert.Equal(-1, invalid);
@@ -116,7 +116,7 @@ public class AITests
 	public void AStarReopensANodeAnAdmissibleHeuristicReachedTooDearly()
 	{
 		Build("S:0,0 A:2,3 B:2,0.5 C:4,0 D:5,-2.3 E:10,0", "CE SA SB AC BC SD DE");
-		List<Vector3> path = Path(n["S"], n["E"], out int disabled, out int invalid, (a, b) => a == n["B"] ? 8f : 0f);
+		List<Vector3> path = Path(node["S"], node["E"], out int disabled, out int invalid, (a, b) => a == node["B"] ? 8f : 0f);
 		Assert.Equal("B C E", Names(path));
 	}
 
@@ -125,15 +125,15 @@ public class AITests
 	{
 		Build("S:0,0 A:1,0 B:2,0 E:3,0 Z:9,9", "SA AB BE");
 		link["AB"].enabled = false;
-		n["S"].enabled = false;
-		Assert.Equal("A B E", Names(Path(n["S"], n["E"], out int disabled, out int invalid)));
+		node["S"].enabled = false;
+		Assert.Equal("A B E", Names(Path(node["S"], node["E"], out int disabled, out int invalid)));
 		Assert.Equal(2, disabled);
 		Assert.Equal(2, invalid);
 
-		Assert.Empty(Path(n["S"], n["Z"], out disabled, out invalid));
+		Assert.Empty(Path(node["S"], node["Z"], out disabled, out invalid));
 		Assert.Equal(1, disabled);
 		Assert.Equal(-1, invalid);
-		Assert.Empty(Path(n["S"], null, out disabled, out invalid));
+		Assert.Empty(Path(node["S"], null, out disabled, out invalid));
 	}
 
 	[Fact]
@@ -142,9 +142,9 @@ public class AITests
 		Build("A:0,0 B:3,4 C:3,0", "AB");
 		Assert.Equal(5, link["AB"].cost, 4);
 		AIGraphConnection c = new GameObject("AC").AddComponent<AIGraphConnection>();
-		c.a = n["A"];
+		c.a = node["A"];
 		Assert.Equal(0, c.cost);
-		c.b = n["C"];
+		c.b = node["C"];
 		Assert.Equal(3, c.cost, 4);
 	}
 
@@ -152,9 +152,9 @@ public class AITests
 	public void GraphFindsTheNearestNodeAndCutsPathsWhereTheLineIsClear()
 	{
 		Build("A:0,0 B:5,0 C:9,9", "AB");
-		Assert.Same(n["B"], Graph.NodeClosestToPosition(new Vector3(4, 1, 0)));
-		n["B"].enabled = false;
-		Assert.Same(n["A"], Graph.NodeClosestToPosition(new Vector3(4, 1, 0), true));
+		Assert.Same(node["B"], Graph.NodeClosestToPosition(new Vector3(4, 1, 0)));
+		node["B"].enabled = false;
+		Assert.Same(node["A"], Graph.NodeClosestToPosition(new Vector3(4, 1, 0), true));
 
 		Wall(new Vector3(2, 2, 0));
 		List<Vector3> points = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(3, 0, 0), new Vector3(3, 1, 0), new Vector3(3, 3, 0) };
