@@ -31,7 +31,7 @@ public class Enemy : MonoBehaviour
 
     //Laser
     public Animator animator;
-    protected bool laserAnimatorChanged;
+    protected bool animationEnded;
 
     //Claw:
     public Animator clawAnimator;
@@ -419,7 +419,7 @@ public class Enemy : MonoBehaviour
 
     public void OnAnimationEnded()
     {
-        laserAnimatorChanged = true;
+        animationEnded = true;
     }
 
     void LateUpdate()

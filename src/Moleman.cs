@@ -28,7 +28,7 @@ public class Moleman : MonoBehaviour
     protected bool wasDamaged;
     protected PieceTile mTargetTile;
     protected Animator animator;
-    protected bool laserAnimatorChanged;
+    protected bool animationEnded;
     public EnemyMoveController moveController;
     public MolemanDrill molemanDrill;
 
@@ -264,7 +264,7 @@ public class Moleman : MonoBehaviour
             }
         }
 
-        if (laserAnimatorChanged && molemanDrill != null)
+        if (animationEnded && molemanDrill != null)
         {
             molemanDrill.StartHitting();
         }
@@ -284,10 +284,10 @@ public class Moleman : MonoBehaviour
 
     protected void Submerging()
     {
-        if (laserAnimatorChanged)
+        if (animationEnded)
         {
             state = State.Submerged;
-            laserAnimatorChanged = false;
+            animationEnded = false;
 
             for (int i = 0; i < debrisParticles.Length; i++)
             {
@@ -303,10 +303,10 @@ public class Moleman : MonoBehaviour
 
     protected void Damaged()
     {
-        if (laserAnimatorChanged)
+        if (animationEnded)
         {
             state = State.Submerged;
-            laserAnimatorChanged = false;
+            animationEnded = false;
         }
     }
 
@@ -342,7 +342,7 @@ public class Moleman : MonoBehaviour
 
     public void OnAnimationEnded()
     {
-        laserAnimatorChanged = true;
+        animationEnded = true;
     }
 
     protected void LeaveDebris()

@@ -38,7 +38,7 @@ public class Spider : MonoBehaviour
     public UnityEngine.Events.UnityEvent damageEvent;
     public UnityEngine.Events.UnityEvent deathEvent;
     public Animator animator;
-    protected bool laserAnimatorChanged;
+    protected bool animationEnded;
     public Animator clawAnimator;
     protected Vector3 targetPosition;
     protected PieceTile targetTile;
@@ -451,7 +451,7 @@ public class Spider : MonoBehaviour
     // ----------------------
     public void OnAnimationEnded()
     {
-        laserAnimatorChanged = true;
+        animationEnded = true;
     }
 
     void LateUpdate()

@@ -327,23 +327,23 @@ public class Titan : MonoBehaviour
         }
     }
 
-    protected bool laserAnimatorChanged = false;
+    protected bool animationEnded = false;
     
     protected void Positioning()
     {
-        if (laserAnimatorChanged || currentAttack == TitanAttacks.Shake)
+        if (animationEnded || currentAttack == TitanAttacks.Shake)
         {
             state = State.Charging;
-            laserAnimatorChanged = false;
+            animationEnded = false;
         }
     }
 
     protected void Repositioning()
     {
-        if (laserAnimatorChanged)
+        if (animationEnded)
         {
             state = State.Idle;
-            laserAnimatorChanged = false;
+            animationEnded = false;
         }
     }
     
@@ -386,10 +386,10 @@ public class Titan : MonoBehaviour
     protected void Damaged()
     {
         currentAttack = TitanAttacks.None;
-        if (laserAnimatorChanged || secondsInState > 5)
+        if (animationEnded || secondsInState > 5)
         {
             state = State.Idle;
-            laserAnimatorChanged = false;
+            animationEnded = false;
         }
     }
     
@@ -404,11 +404,11 @@ public class Titan : MonoBehaviour
     
     protected void AttackWithShake()
     {
-        if (laserAnimatorChanged)
+        if (animationEnded)
         {
             state = State.Idle;
             currentAttack = TitanAttacks.None;
-            laserAnimatorChanged = false;
+            animationEnded = false;
         }
     }
     
@@ -423,7 +423,7 @@ public class Titan : MonoBehaviour
     
     public void OnAnimationEnded()
     {
-        laserAnimatorChanged = true;
+        animationEnded = true;
     }
 
     protected void LateUpdate()

@@ -306,7 +306,7 @@ public class Twin : MonoBehaviour
             magicEffect.Stop();
         }
 
-        if (laserAnimatorChanged)
+        if (animationEnded)
         {
             if (lastState == State.Moving)
             {
@@ -317,7 +317,7 @@ public class Twin : MonoBehaviour
                 state = State.Idle;
             }
 
-            laserAnimatorChanged = false;
+            animationEnded = false;
         }
     }
 
@@ -361,7 +361,7 @@ public class Twin : MonoBehaviour
             }
         }
         
-        if (laserAnimatorChanged)
+        if (animationEnded)
         {
             if (lastState == State.Moving)
             {
@@ -372,15 +372,15 @@ public class Twin : MonoBehaviour
                 state = State.Idle;
             }
 
-            laserAnimatorChanged = false;
+            animationEnded = false;
         }
     }
 
-    protected bool laserAnimatorChanged = false;
+    protected bool animationEnded = false;
     
     public void OnAnimationEnded()
     {
-        laserAnimatorChanged = true;
+        animationEnded = true;
     }
     
     public void OnDamageReceived()
